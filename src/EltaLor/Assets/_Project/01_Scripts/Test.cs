@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MyClass
+{
+	public MyClass ()
+	{
+	}
+	public string test(){
+		return "MyClass DLL!!!!";
+	}
+}
