@@ -41,7 +41,7 @@ namespace SimpleJSON
                 case Kind.Array: return "[" + string.Join(",", items) + "]";
                 case Kind.Object:
                     var parts = new List<string>();
-                    foreach (var f in fields) parts.Add(Quote(f.Key) + ":" + f.Value);
+                    foreach (var f in fields) parts.Add(Quote(f.Key) + ":" + f.Value.ToString());
                     return "{" + string.Join(",", parts) + "}";
                 default: return text;
             }
