@@ -151,7 +151,7 @@ public class HealthAR1 : ARLogicBase {
 		oldwoman_05_01.transform.DOLocalMove (new Vector3 (0.625f, 0f, -2), 6).OnComplete(()=>{
 			oldwoman_05_01.transform.DOLocalRotate(new Vector3(0,270,0),2f).OnComplete(()=>{
 				aniOldwoman.Play ("trip_01");
-				StartCoroutine("WaitForTime",2f);
+				StartCoroutine("WaitForTime",2);
 			});
 		});
 	}

@@ -125,10 +125,23 @@ namespace UnityEngine
         public void StopPlayback() { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
         {
-            state = state,
+            state = Follow(),
             normalizedTime = state == null ? 0 : (Time.time - startedAt) / EngineHost.ClipLength(state)
         };
-        internal string currentState => state;
+        internal string currentState => Follow();
+
+        // The controller's exit-time transitions (EngineHost.SetTransition): a state that has played its length goes on.
+        string Follow()
+        {
+            while (state != null && EngineHost.transitions.TryGetValue(state, out var next))
+            {
+                float l = EngineHost.ClipLength(state);
+                if (l <= 0 || Time.time - startedAt < l - 1e-4f) break;
+                startedAt += l;
+                state = next;
+            }
+            return state;
+        }
     }
 
     public class Texture : Object { }
@@ -197,7 +210,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] _materials;
-        public Material[] materials => _materials ??= new[] { new Material() };
+        public Material[] materials { get => _materials ??= new[] { new Material() }; internal set => _materials = value; }   // set: the prefab's material slots
         public Material material { get => materials[0]; set => materials[0] = value; }
     }
     public class MeshRenderer : Renderer { }
@@ -342,10 +355,10 @@ namespace UnityEngine
         internal virtual float Cast(Ray ray) => -1;
         internal virtual (Vector3 min, Vector3 max) Bounds => (transform.position, transform.position);
 
-        internal static bool Overlap(Collider a, Collider b)
+        internal static bool Overlap((Vector3, Vector3) aBounds, (Vector3, Vector3) bBounds)
         {
-            var (amin, amax) = a.Bounds;
-            var (bmin, bmax) = b.Bounds;
+            var (amin, amax) = aBounds;
+            var (bmin, bmax) = bBounds;
             return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
         }
     }
@@ -379,10 +392,12 @@ namespace UnityEngine
             get
             {
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
+                Vector3 at = transform.position, scale = transform.lossyScale;   // the world transform once, not per corner
+                Quaternion turn = transform.rotation;
                 for (int i = 0; i < 8; i++)
                 {
                     Vector3 c = center + Vector3.Scale(size / 2, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-                    Vector3 w = transform.TransformPoint(c);
+                    Vector3 w = at + turn * Vector3.Scale(scale, c);
                     min = new Vector3(Math.Min(min.x, w.x), Math.Min(min.y, w.y), Math.Min(min.z, w.z));
                     max = new Vector3(Math.Max(max.x, w.x), Math.Max(max.y, w.y), Math.Max(max.z, w.z));
                 }

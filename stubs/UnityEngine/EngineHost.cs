@@ -17,6 +17,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         internal static readonly Dictionary<string, float> clipLengths = new Dictionary<string, float>();
+        internal static readonly Dictionary<string, string> transitions = new Dictionary<string, string>();
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         static GameObject mouseTarget;
         static int frame;
@@ -29,9 +30,13 @@ namespace UnityEngine
         /// <summary>A fresh start of the app: no objects, time 0, no input, resources, clip lengths or log.</summary>
         public static void Reset()
         {
-            foreach (var g in roots.ToArray()) DestroyNow(g);
+            foreach (var g in AllObjects().ToList())
+            {
+                g.destroyed = true;
+                g.components.ForEach(c => c.destroyed = true);
+            }
             roots.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); resources.Clear();
-            clipLengths.Clear(); touching.Clear(); Log.Clear();
+            clipLengths.Clear(); transitions.Clear(); touching.Clear(); Log.Clear();
             mouseTarget = null; frame = 0;
             Time.time = 0; Time.deltaTime = 0;
             Input.Clear();
@@ -50,11 +55,15 @@ namespace UnityEngine
 
         /// <summary>The length of an animation clip or Animator state (1 s when not given).</summary>
         public static void SetClipLength(string clip, float seconds) => clipLengths[clip] = seconds;
+        /// <summary>An exit-time transition of the Animator controllers: state goes on to next when it has played its length.</summary>
+        public static void SetTransition(string state, string next) => transitions[state] = next;
         internal static float ClipLength(string clip) => clipLengths.TryGetValue(clip ?? "", out var l) ? l : 1f;
 
         /// <summary>Presses the mouse (and, with touch, a finger) at a screen point; it is seen from the next frame.</summary>
         public static void Press(Vector3 screenPoint, bool touch = false) => Input.Press(screenPoint, touch);
         public static void Release() => Input.Release();
+        /// <summary>Moves the held pointer (a drag) to a screen point without a new press.</summary>
+        public static void Move(Vector3 screenPoint) => Input.Move(screenPoint);
 
         /// <summary>Runs frames of dt seconds until the given time has passed.</summary>
         public static void Run(float seconds, float dt = 0.02f)
@@ -67,6 +76,8 @@ namespace UnityEngine
         /// Invoke, LateUpdate, rendering, end of frame, destruction.</summary>
         public static void Step(float dt = 0.02f)
         {
+            foreach (var o in destroyQueue.ToArray()) DestroyNow(o);   // Destroy called between frames (the app's calls): gone before the next
+            destroyQueue.Clear();
             frame++;
             Time.deltaTime = dt;
             Time.time += dt;
@@ -109,12 +120,13 @@ namespace UnityEngine
         {
             var cols = AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>()
                 .Where(c => c.enabled).ToList();
+            var bounds = cols.ToDictionary(c => c, c => c.Bounds);   // once a frame, as the physics step takes them
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider a = cols[i], b = cols[j];
-                    if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject || !Collider.Overlap(a, b)) continue;
+                    if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject || !Collider.Overlap(bounds[a], bounds[b])) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     foreach (var m in a.GetComponents<MonoBehaviour>()) Call(m, "OnTriggerEnter", b);
@@ -390,6 +402,7 @@ namespace UnityEngine
 
         internal static void Press(Vector3 p, bool asTouch) { mousePosition = p; touch = asTouch; pressPending = true; }
         internal static void Release() => releasePending = true;
+        internal static void Move(Vector3 p) => mousePosition = p;
         internal static void Clear() { held = touch = pressPending = releasePending = down = up = false; touchCount = 0; mousePosition = Vector3.zero; }
 
         internal static void BeginFrame()

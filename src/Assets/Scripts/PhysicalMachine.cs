@@ -259,6 +259,7 @@ public class PhysicalMachine : ARLogicBase
         if (hasMovie)
         {
             plane.gameObject.SetActive(true);
+            plane.StartPlay();
             plane.SetAllLayer(transform.parent.GetChild(0).GetChild(0), "Hide");
             plane.isFinish = false;
         }

@@ -324,6 +324,7 @@ public class SafeToCrossTheRode : ARLogicBase
         {
             plane.gameObject.SetActive(true);
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
+            plane.StartPlay();
             plane.videoPlay.Open();
             plane.videoPlay.Play();
         }

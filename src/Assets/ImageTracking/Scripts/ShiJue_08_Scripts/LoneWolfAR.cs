@@ -458,7 +458,7 @@ public class LoneWolfAR : ARLogicBase {
             yantree.SetActive(false);
             yan.SetActive(false);
 
-            CameraPos = FixdedPosition.transform.localPosition;
+            FixdedPosition.transform.localPosition = CameraPos;
 
             state = 0;
 

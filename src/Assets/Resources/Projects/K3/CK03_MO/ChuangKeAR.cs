@@ -346,6 +346,7 @@ public class ChuangKeAR : ARLogicBase
 		yanCJL.SetActive(false);
 		birdfly.SetActive(false);
 		huaban.SetActive(true);
+		huabi.SetActive(true);
 		huatong.SetActive(false);
 		transform.position=Vector3.zero;
 		transform.eulerAngles=new Vector3(0,-60,0);

@@ -1,0 +1,105 @@
+using EasyAR;
+using UnityEngine;
+using Xunit;
+
+public class VideoTests
+{
+    [Fact]
+    public void GetMovieDataFindsTheSectionOfAMovieForACharacter()
+    {
+        GetMovieData.Jsoncontent =
+            "{\"A.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"1200\",\"duration\":\"3400\"},{\"name\":\"tumeimei\",\"start\":5600,\"duration\":700}]};" +
+            "{\"B.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"10\",\"duration\":\"20\"},{\"name\":\"shaxiaopi\",\"start\":\"30\",\"duration\":\"40\"}]}";
+        var data = new GetMovieData();
+        data.GetData(null, "A.mp4", "tumeimei", out int start, out int duration);
+        Assert.Equal((5600, 700), (start, duration));
+        data.GetData(null, "B.mp4", "zhuxiaopang", out start, out duration);
+        Assert.Equal((10, 20), (start, duration));
+        data.GetData(null, "B.mp4", "tumeimei", out start, out duration);
+        Assert.Equal((-1, -1), (start, duration));
+        GetMovieData.Jsoncontent = null;
+    }
+
+    [Fact]
+    public void LessonPlaysItsVideoSectionThenItsStoryAndAgainOnReplay()
+    {
+        Host.NewScene();
+        GetMovieData.Jsoncontent = "{\"model.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"2000\",\"duration\":\"1500\"}]}";
+        GameObject model = null;
+        VideoPlayerBaseBehaviour video = null;
+        var lesson = Host.Lesson<PhysicalMachine>(l =>
+        {
+            model = l.transform.parent.gameObject;
+            var page = model.transform.parent.gameObject;
+            page.name = "BS0208MK2017(Clone)";
+            video = Host.Add<VideoPlayerBaseBehaviour>(page, "Plane");
+            video.gameObject.AddComponent<PlayMovie>();
+            Host.Child(page, "PlanePosition");
+            Host.Add<Animator>(l.gameObject, "color mesh/AR08_che_00");
+            l.gameObject.AddComponent<WindZone>();
+            l.clips = Host.Clips("clip", 6);
+            l.rings = new[] { Host.Child(l.gameObject, "ring0"), Host.Child(l.gameObject, "ring1"), Host.Child(l.gameObject, "ring2") };
+            l.leaves = new[] { Host.Child(l.gameObject, "leaves/leaf") };
+            l.leafPrefab = new GameObject("leaf");
+            EngineHost.Put("leaf", l.leafPrefab);
+            l.manures = new GameObject[0];
+        });
+        int hide = LayerMask.NameToLayer("Hide"), ar = LayerMask.NameToLayer("AR");
+
+        for (int round = 0; round < 2; round++)
+        {
+            if (round == 1) lesson.ResetAll();
+            Host.Run(0.1f);
+            Assert.True(video.playing);
+            Assert.Equal(hide, model.layer);
+            Assert.False(lesson.rings[0].activeSelf);
+            Assert.True(Host.RunUntil(() => lesson.rings[0].activeSelf, 3));
+            Assert.Equal("clip0", Host.Sound(0));
+            Assert.InRange(Time.time - 1.5f * (round + 1), 0, 0.25f + 0.1f * round);
+            Assert.False(video.playing);
+            Assert.Equal(ar, model.layer);
+            Assert.Equal("clip5", Host.Sound(1));
+        }
+        Assert.EndsWith("/AR/BS0208MK2017.mp4", video.Path);
+        GetMovieData.Jsoncontent = null;
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void RoadCrossingReplaysItsVideoBeforeItsStory()
+    {
+        Host.NewScene();
+        GetMovieData.Jsoncontent = "{\"BS0213MK2017VKPO.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"1000\"}]}";
+        VideoPlayerBaseBehaviour video = null;
+        var lesson = Host.Lesson<SafeToCrossTheRode>(l =>
+        {
+            var model = l.transform.parent.gameObject;
+            model.name = "BS0213MK2017VKPO(Clone)";
+            video = Host.Add<VideoPlayerBaseBehaviour>(model, "Plane");
+            video.gameObject.AddComponent<PlayMovie>();
+            l.clips = Host.Clips("clip", 5);
+            l.rings = new GameObject[5];
+            for (int i = 0; i < 5; i++) l.rings[i] = Host.Child(Host.Box(l.gameObject, "box" + i, i), "ring");
+            l.lights = new GameObject[15];
+            for (int i = 0; i < 15; i++) l.lights[i] = Host.Child(l.gameObject, "light" + i);
+            l.cars = new GameObject[3];
+            for (int i = 0; i < 3; i++) l.cars[i] = Host.Add<Animator>(l.gameObject, "car" + i).gameObject;
+            l.anims = new Animator[4];
+            for (int i = 0; i < 4; i++) l.anims[i] = Host.Add<Animator>(l.gameObject, "walker" + i);
+            l.Fences = new[] { Host.Child(l.gameObject, "fence0"), Host.Child(l.gameObject, "fence1") };
+            l.Roads = new[] { Host.Child(l.gameObject, "road0"), Host.Child(l.gameObject, "road1") };
+        });
+        for (int round = 0; round < 2; round++)
+        {
+            if (round == 1) lesson.ResetAll();
+            Host.Run(0.1f);
+            Assert.True(video.playing);
+            Assert.NotEqual("clip3", Host.Sound(1));
+            Assert.True(Host.RunUntil(() => Host.Sound(1) == "clip3", 2));
+            Assert.Equal("clip1", Host.Sound(0));
+            Host.Voice.StopAll();
+        }
+        GetMovieData.Jsoncontent = null;
+        Assert.Empty(Host.Errors);
+    }
+}
