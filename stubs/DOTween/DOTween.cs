@@ -29,10 +29,10 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack }
+    public enum Ease { Unset, Linear, OutQuad, InCubic, OutBack }
 
-    // Fast: each euler axis turns the shortest way; FastBeyond360: straight from start to end angles.
-    public enum RotateMode { Fast, FastBeyond360 }
+    // Fast: each euler axis turns the shortest way.
+    public enum RotateMode { Fast }
 
     public class Tween
     {
@@ -90,12 +90,7 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * u * u;
                 case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1 - u * u * u;
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - 4 * u * u * u;
-                case Ease.InBack: return t * t * ((s + 1) * t - s);
                 case Ease.OutBack: return 1 - u * u * ((s + 1) * u - s);
                 default: return 1 - u * u;   // OutQuad, also when no ease is set
             }
@@ -187,8 +182,7 @@ namespace DG.Tweening
 
         static TweenerCore<Quaternion, Vector3, QuaternionOptions> Euler(Transform t, float duration, Func<Vector3> get,
             Action<Vector3> set, Vector3 endValue, RotateMode mode) =>
-            Tween.Make<Quaternion, Vector3, QuaternionOptions, Vector3>(t, duration, get, set, _ => endValue,
-                mode == RotateMode.Fast ? TurnFast : Lerp);
+            Tween.Make<Quaternion, Vector3, QuaternionOptions, Vector3>(t, duration, get, set, _ => endValue, TurnFast);
 
         static TweenerCore<Quaternion, Quaternion, NoOptions> Rot(Transform t, float duration, Func<Quaternion> get,
             Action<Quaternion> set, Quaternion endValue) =>

@@ -91,7 +91,7 @@ public class YuanyuanAR : ARLogicBase
                 }
                 break;
             case 2:
-                if (!GetComponent<Animation>().IsPlaying("fk15_dihuatng"))
+                if (!GetComponent<Animation>().IsPlaying("fk15_dihuatong"))
                 {
                     GetComponent<Animation>().Play("fk15_dihuatongxunhuan");
                 }
