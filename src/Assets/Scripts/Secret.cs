@@ -232,6 +232,7 @@ public class Secret : ARLogicBase
             screen.SendMessage("ReGame", false);
         }
 
+        canFillerPlay =false;
         if (hasMovie)
         {
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
@@ -256,8 +257,6 @@ public class Secret : ARLogicBase
         }
         ball.position = prePos_Ball;
 
-
-        canFillerPlay =false;
 
         foreach (GameObject obj in rings)
         {

@@ -223,8 +223,8 @@ public class NotBadFood : ARLogicBase
         }
         rings[0].SetActive(true);
         freshLight.transform.localPosition = preLightPos;
-        freshLight.gameObject.SetActive(false);
         freshLight.gameObject.GetComponentInChildren<Light>().intensity = 1;
+        freshLight.gameObject.SetActive(false);
         for (int i = 0; i < xijunAnim.Length; i++)
         {
             xijunAnim[i].transform.localScale = new Vector3(0, 0, 0);
