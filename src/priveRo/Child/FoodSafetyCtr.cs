@@ -150,6 +150,7 @@ public class FoodSafetyCtr : ARLogicBase
            else
            {
              ani.Play("New State");
+             yield break;
            }
          }
          yield return new WaitForEndOfFrame() ;
