@@ -310,6 +310,7 @@ public class RecycleAR : ARLogicBase
                 isClick = true;
                 HideZhi(true);
                 justone = false;
+                PlaySound();
             }
         }
     }
