@@ -249,7 +249,7 @@ namespace UnityEngine
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
-            Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            Vector3 p = Quaternion.Rotate(Quaternion.Inverse(transform.rotation), position - transform.position);
             if (Math.Abs(p.z) < 1e-6f) return new Vector3(0.5f, 0.5f, 0);
             return new Vector3(0.5f + p.x / (p.z * tanHalf * aspect) / 2, 0.5f + p.y / (p.z * tanHalf) / 2, p.z);
         }
@@ -261,9 +261,9 @@ namespace UnityEngine
         Vector3 CameraDirection(Vector3 screen) => new Vector3(
             (screen.x / pixelWidth * 2 - 1) * tanHalf * aspect, (screen.y / pixelHeight * 2 - 1) * tanHalf, 1);
         public Vector3 ScreenToWorldPoint(Vector3 position) =>
-            transform.position + transform.rotation * (CameraDirection(position) * position.z);
+            transform.position + Quaternion.Rotate(transform.rotation, CameraDirection(position) * position.z);
         public Ray ScreenPointToRay(Vector3 position) =>
-            new Ray(transform.position, transform.rotation * CameraDirection(position));
+            new Ray(transform.position, Quaternion.Rotate(transform.rotation, CameraDirection(position)));
 
         public void CopyFrom(Camera other)
         {
@@ -373,7 +373,7 @@ namespace UnityEngine
             // into the box's own space, where it is axis-aligned
             Transform t = transform;
             Vector3 o = t.InverseTransformPoint(ray.origin), d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
-            Vector3 min = center - size / 2, max = center + size / 2;
+            Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, mins = { min.x, min.y, min.z }, maxs = { max.x, max.y, max.z };
             for (int i = 0; i < 3; i++)
@@ -396,8 +396,8 @@ namespace UnityEngine
                 Quaternion turn = transform.rotation;
                 for (int i = 0; i < 8; i++)
                 {
-                    Vector3 c = center + Vector3.Scale(size / 2, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-                    Vector3 w = at + turn * Vector3.Scale(scale, c);
+                    Vector3 c = center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
+                    Vector3 w = at + Quaternion.Rotate(turn, Vector3.Scale(scale, c));
                     min = new Vector3(Math.Min(min.x, w.x), Math.Min(min.y, w.y), Math.Min(min.z, w.z));
                     max = new Vector3(Math.Max(max.x, w.x), Math.Max(max.y, w.y), Math.Max(max.z, w.z));
                 }

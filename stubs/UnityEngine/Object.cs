@@ -57,7 +57,6 @@ namespace UnityEngine
         public int layer { get; set; }
 
         public GameObject(string name) : this(name, true) { }
-        public GameObject() : this("New Game Object") { }
         internal GameObject(string name, bool inScene)
         {
             this.name = name;
@@ -117,7 +116,6 @@ namespace UnityEngine
         public override string name { get => _gameObject.name; set => _gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public Component GetComponentInChildren(Type type) =>
@@ -156,10 +154,10 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
 
         internal Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
-        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 TransformPoint(Vector3 p) => position + Quaternion.Rotate(rotation, Vector3.Scale(lossyScale, p));
         internal Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 v = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
+            Vector3 v = Quaternion.Rotate(Quaternion.Inverse(rotation), p - position), s = lossyScale;
             return new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
         }
 
@@ -175,9 +173,9 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => Quaternion.Rotate(rotation, Vector3.forward);
+        public Vector3 right => Quaternion.Rotate(rotation, Vector3.right);
+        public Vector3 up => Quaternion.Rotate(rotation, Vector3.up);
 
         public void SetParent(Transform p)
         {
@@ -208,7 +206,7 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
+            position += relativeTo == Space.Self ? Quaternion.Rotate(rotation, translation) : translation;
         }
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         public void LookAt(Transform target) => LookAt(target.position);

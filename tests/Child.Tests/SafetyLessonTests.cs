@@ -386,13 +386,13 @@ public class SafetyLessonTests
                 Host.Run(2.7f);
                 Assert.Equal("idle", garten.currentState);
                 Assert.False(k.chibang.activeSelf);
-                Assert.True(Vector3.Distance(Quaternion.Euler(-83, 327, 33) * Vector3.forward, earth.forward) < 0.2f);
+                Assert.True(Vector3.Distance(Quaternion.Rotate(Quaternion.Euler(-83, 327, 33), Vector3.forward), earth.forward) < 0.2f);
             }
         }
         Assert.True(Ended());
         Assert.Equal("c4", Host.Sound(0));
         Assert.Null(Host.Sound(1));
-        Assert.True(Vector3.Distance(Quaternion.Euler(67, 350, -10) * Vector3.forward, earth.forward) < 0.1f);
+        Assert.True(Vector3.Distance(Quaternion.Rotate(Quaternion.Euler(67, 350, -10), Vector3.forward), earth.forward) < 0.1f);
 
         k.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
