@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace EasyAR
 {
-    public enum StorageType { App, Assets, Absolute }
+    public enum StorageType { Absolute }
 
     public class VideoPlayerBaseBehaviour : MonoBehaviour
     {
@@ -45,7 +45,7 @@ namespace EasyAR
 
     public class ARCameraBaseBehaviour : MonoBehaviour
     {
-        public enum CenterMode { FirstTarget, Camera, SpecificTarget }
+        public enum CenterMode { FirstTarget, Camera }
         public CenterMode WorldCenter { get; set; }
     }
 }

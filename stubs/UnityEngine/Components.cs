@@ -7,9 +7,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AudioRolloffMode { Logarithmic, Linear }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum WrapMode { Default = 0, Loop = 2 }
 
     public class AudioClip : Object
     {
@@ -85,7 +85,7 @@ namespace UnityEngine
         bool Running(AnimationState s)
         {
             if (!s.playing) return false;
-            if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever) return true;
+            if (wrapMode == WrapMode.Loop) return true;
             if (s.time < s.length) return true;
             s.playing = false;
             if (queued.Count > 0)

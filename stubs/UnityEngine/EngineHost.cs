@@ -386,7 +386,7 @@ namespace UnityEngine
         internal static float time { get; set; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Stationary, Ended }
     public struct Touch { public TouchPhase phase { get; internal set; } }
 
     public static class Input
