@@ -102,4 +102,67 @@ public class VideoTests
         GetMovieData.Jsoncontent = null;
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void CupKeepsTheSheepsCupHiddenWhenItsVideoEnds()
+    {
+        Host.NewScene();
+        GetMovieData.Jsoncontent = "{\"BS0201MK2017AXSB.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"500\"}]}";
+        VideoPlayerBaseBehaviour video = null;
+        var cup = Host.Lesson<Cup>(l =>
+        {
+            var page = l.transform.parent.parent.gameObject;
+            page.name = "BS0201MK2017AXSB(Clone)";
+            video = Host.Add<VideoPlayerBaseBehaviour>(page, "Plane");
+            video.gameObject.AddComponent<PlayMovie>();
+            var g = l.gameObject;
+            Host.Add<Renderer>(g, "mesh/ar01_cup");
+            Host.Add<Animator>(g, "color mesh/juanjuanyang_01");
+            Host.Add<Animator>(g, "color mesh/ar01_beizi");
+            Host.Child(g, "color mesh/ar01_beizi/gas");
+            foreach (var f in new[] { "grape", "cantaloup", "orange" }) Host.Child(g, "mesh/" + f);
+            l.clips = Host.Clips("clip", 7);
+            l.cloud = Host.Child(g, "cloud");
+            l.normalCups = new[] { Host.Child(g, "cup0"), Host.Child(g, "cup1") };
+            l.rings = new[] { Host.Child(g, "ring0") };
+        });
+        Host.Run(0.1f);
+        Assert.True(video.playing);
+        Assert.True(Host.RunUntil(() => Host.Sound(1) == "clip6", 1));
+        Assert.Equal(LayerMask.NameToLayer("AR"), cup.normalCups[0].layer);
+        Assert.Equal(LayerMask.NameToLayer("Hide"), cup.normalCups[1].layer);   // one cup, not two
+        GetMovieData.Jsoncontent = null;
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DressClothKeepsItsSeasonsHiddenWhenItsVideoEnds()
+    {
+        Host.NewScene();
+        GetMovieData.Jsoncontent = "{\"BS0211MK2017NMNY.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"500\"}]}";
+        VideoPlayerBaseBehaviour video = null;
+        var dress = Host.Lesson<DressCloth>(l =>
+        {
+            var model = l.transform.parent.gameObject;
+            model.name = "BS0211MK2017NMNY(Clone)";
+            video = Host.Add<VideoPlayerBaseBehaviour>(model, "Plane");
+            video.gameObject.AddComponent<PlayMovie>();
+            var g = l.gameObject;
+            l.clips = Host.Clips("clip", 7);
+            l.Players = new[] { Host.Child(g, "player") };
+            l.Seasons = new[] { Host.Child(g, "spring"), Host.Child(g, "winter") };
+            l.Snow = Host.Child(g, "snow"); l.Rain = Host.Child(g, "rain"); l.fire = Host.Child(g, "fire");
+            l.Plane = Host.Add<MeshRenderer>(g, "ground");
+            l.planeMat = new[] { new Material() };
+            l.Button = new SphereCollider[0];
+        });
+        Host.Run(0.1f);
+        Assert.True(video.playing);
+        Assert.True(Host.RunUntil(() => Host.Sound(1) == "clip6", 1));
+        Assert.Equal(LayerMask.NameToLayer("AR"), dress.Plane.gameObject.layer);
+        Assert.Equal(LayerMask.NameToLayer("Hide"), dress.Seasons[0].layer);   // no season's scenery before its button
+        Assert.Equal(LayerMask.NameToLayer("Hide"), dress.Seasons[1].layer);
+        GetMovieData.Jsoncontent = null;
+        Assert.Empty(Host.Errors);
+    }
 }

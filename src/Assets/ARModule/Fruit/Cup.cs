@@ -107,6 +107,7 @@ public class Cup : ARLogicBase {
         {
             anim.Play("idle");
             plane.isFinish = false;
+            SetAllLayer(normalCups[1].transform, "Hide");
             script.PlayAudioClip(clips[6], 1, true);
         }
 

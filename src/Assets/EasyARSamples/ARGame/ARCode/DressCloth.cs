@@ -96,6 +96,10 @@ public class DressCloth : ARLogicBase
 		if(hasMovie && plane.isFinish)
 		{
 			plane.isFinish = false;
+			foreach(GameObject g in Seasons)
+			{	
+				SetAllLayer(g.transform,"Hide");
+			}
 			script.PlayAudioClip(clips[6],1,true);
 			script.PlayAudioClip(clips[0],0,false);
 		}
