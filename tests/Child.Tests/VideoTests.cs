@@ -4,6 +4,17 @@ using Xunit;
 
 public class VideoTests
 {
+    // The video the app puts beside a lesson: "Plane" with EasyAR's player and PlayMovie under the "(Clone)" object
+    // whose name gives the file, and the movie's section for zhuxiaopang in GetMovieData's content.
+    static VideoPlayerBaseBehaviour Video(GameObject under, string file, string movie, int start, int duration)
+    {
+        under.name = file + "(Clone)";
+        GetMovieData.Jsoncontent = "{\"" + movie + "\":[{\"name\":\"zhuxiaopang\",\"start\":\"" + start + "\",\"duration\":\"" + duration + "\"}]}";
+        var video = Host.Add<VideoPlayerBaseBehaviour>(under, "Plane");
+        video.gameObject.AddComponent<PlayMovie>();
+        return video;
+    }
+
     [Fact]
     public void GetMovieDataFindsTheSectionOfAMovieForACharacter()
     {
@@ -24,16 +35,13 @@ public class VideoTests
     public void LessonPlaysItsVideoSectionThenItsStoryAndAgainOnReplay()
     {
         Host.NewScene();
-        GetMovieData.Jsoncontent = "{\"model.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"2000\",\"duration\":\"1500\"}]}";
         GameObject model = null;
         VideoPlayerBaseBehaviour video = null;
         var lesson = Host.Lesson<PhysicalMachine>(l =>
         {
             model = l.transform.parent.gameObject;
             var page = model.transform.parent.gameObject;
-            page.name = "BS0208MK2017(Clone)";
-            video = Host.Add<VideoPlayerBaseBehaviour>(page, "Plane");
-            video.gameObject.AddComponent<PlayMovie>();
+            video = Video(page, "BS0208MK2017", "model.mp4", 2000, 1500);
             Host.Child(page, "PlanePosition");
             Host.Add<Animator>(l.gameObject, "color mesh/AR08_che_00");
             l.gameObject.AddComponent<WindZone>();
@@ -69,14 +77,10 @@ public class VideoTests
     public void RoadCrossingReplaysItsVideoBeforeItsStory()
     {
         Host.NewScene();
-        GetMovieData.Jsoncontent = "{\"BS0213MK2017VKPO.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"1000\"}]}";
         VideoPlayerBaseBehaviour video = null;
         var lesson = Host.Lesson<SafeToCrossTheRode>(l =>
         {
-            var model = l.transform.parent.gameObject;
-            model.name = "BS0213MK2017VKPO(Clone)";
-            video = Host.Add<VideoPlayerBaseBehaviour>(model, "Plane");
-            video.gameObject.AddComponent<PlayMovie>();
+            video = Video(l.transform.parent.gameObject, "BS0213MK2017VKPO", "BS0213MK2017VKPO.mp4", 0, 1000);
             l.clips = Host.Clips("clip", 5);
             l.rings = new GameObject[5];
             for (int i = 0; i < 5; i++) l.rings[i] = Host.Child(Host.Box(l.gameObject, "box" + i, i), "ring");
@@ -107,14 +111,10 @@ public class VideoTests
     public void CupKeepsTheSheepsCupHiddenWhenItsVideoEnds()
     {
         Host.NewScene();
-        GetMovieData.Jsoncontent = "{\"BS0201MK2017AXSB.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"500\"}]}";
         VideoPlayerBaseBehaviour video = null;
         var cup = Host.Lesson<Cup>(l =>
         {
-            var page = l.transform.parent.parent.gameObject;
-            page.name = "BS0201MK2017AXSB(Clone)";
-            video = Host.Add<VideoPlayerBaseBehaviour>(page, "Plane");
-            video.gameObject.AddComponent<PlayMovie>();
+            video = Video(l.transform.parent.parent.gameObject, "BS0201MK2017AXSB", "BS0201MK2017AXSB.mp4", 0, 500);
             var g = l.gameObject;
             Host.Add<Renderer>(g, "mesh/ar01_cup");
             Host.Add<Animator>(g, "color mesh/juanjuanyang_01");
@@ -139,14 +139,10 @@ public class VideoTests
     public void DressClothKeepsItsSeasonsHiddenWhenItsVideoEnds()
     {
         Host.NewScene();
-        GetMovieData.Jsoncontent = "{\"BS0211MK2017NMNY.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"500\"}]}";
         VideoPlayerBaseBehaviour video = null;
         var dress = Host.Lesson<DressCloth>(l =>
         {
-            var model = l.transform.parent.gameObject;
-            model.name = "BS0211MK2017NMNY(Clone)";
-            video = Host.Add<VideoPlayerBaseBehaviour>(model, "Plane");
-            video.gameObject.AddComponent<PlayMovie>();
+            video = Video(l.transform.parent.gameObject, "BS0211MK2017NMNY", "BS0211MK2017NMNY.mp4", 0, 500);
             var g = l.gameObject;
             l.clips = Host.Clips("clip", 7);
             l.Players = new[] { Host.Child(g, "player") };
