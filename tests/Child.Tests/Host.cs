@@ -108,11 +108,14 @@ public static class Host
     }
 
     /// <summary>The clip playing on an ARVoice channel (0 speech, 1 music), or null.</summary>
-    public static string Sound(int channel)
-    {
-        var source = Voice.GetComponents<AudioSource>()[channel];
-        return source.isPlaying ? source.clip.name : null;
-    }
+    public static string Sound(int channel) => Own(Voice, channel);
+
+    /// <summary>The clip a lesson's own AudioSource (index i) is playing, or null.</summary>
+    public static string Own(Component lesson, int i = 0) => Playing(lesson.GetComponents<AudioSource>()[i]);
+    public static string Playing(AudioSource source) => source.isPlaying ? source.clip.name : null;
+
+    /// <summary>Runs until the lesson tells the UI ReGame true (its end).</summary>
+    public static bool Ended() => RunUntil(() => Said.Contains("ReGame True"));
 
     public static List<string> Said => UI.said;
     public static IEnumerable<string> Errors => EngineHost.Log.Where(l => l.StartsWith("Error"));

@@ -15,7 +15,6 @@ public class SafetyLessonTests
         EngineHost.Release();
         EngineHost.Step();
     }
-    static bool Ended() => Host.RunUntil(() => Host.Said.Contains("ReGame True"));
 
     [Fact]
     public void DressCloth_EachSeasonDressesThePlayerThenTheEndAndReplay()
@@ -55,7 +54,7 @@ public class SafetyLessonTests
         Host.Tap(d.Button[12].gameObject);
         Assert.True(d.Snow.activeSelf && d.Players[3].activeSelf);
         Assert.Equal("c1", Host.Sound(0));
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c5", Host.Sound(0));
         Assert.Null(Host.Sound(1));
 
@@ -107,7 +106,7 @@ public class SafetyLessonTests
         Host.Tap(door);
         Assert.Equal("c1", Host.Sound(0));
         Assert.Equal("hug", e.anim[0].currentState);
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c2", Host.Sound(0));
         Host.Run(3);
         Assert.True(e.spring.activeSelf);
@@ -168,7 +167,7 @@ public class SafetyLessonTests
         Host.Run(6.6f);
         Assert.Equal("applause", camel.currentState);
         Assert.Equal(0f, flames.sizeCurve.max);
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c4", Host.Sound(0));
         Assert.Null(Host.Sound(1));
 
@@ -227,7 +226,7 @@ public class SafetyLessonTests
         Drag(cup.gameObject, poops);
         Assert.True(p.stones.All(s => s.activeSelf) && !p.gases.Any(s => s.activeSelf) && !p.Arrows.Any(a => a.activeSelf));
         Assert.False(p.rings[2].activeSelf);
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c5", Host.Sound(0));
         Assert.Null(Host.Sound(1));
         Assert.Equal("Idle", anim.currentState);
@@ -280,7 +279,7 @@ public class SafetyLessonTests
         Assert.True(n.rings[2].activeSelf);
         Host.Tap(dish);
         Assert.Equal("c2", Host.Sound(0));
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c3", Host.Sound(0));
         Assert.Null(Host.Sound(1));
         Host.Run(2.1f);
@@ -335,7 +334,7 @@ public class SafetyLessonTests
         Host.Tap(sheepBox);
         Assert.Equal("laugh", sheep.currentState);
         Assert.Equal("c2", Host.Sound(0));
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c3", Host.Sound(0));
         Assert.Null(Host.Sound(1));
         Host.Run(2);
@@ -389,7 +388,7 @@ public class SafetyLessonTests
                 Assert.True(Vector3.Distance(Quaternion.Rotate(Quaternion.Euler(-83, 327, 33), Vector3.forward), earth.forward) < 0.2f);
             }
         }
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("c4", Host.Sound(0));
         Assert.Null(Host.Sound(1));
         Assert.True(Vector3.Distance(Quaternion.Rotate(Quaternion.Euler(67, 350, -10), Vector3.forward), earth.forward) < 0.1f);
@@ -450,7 +449,7 @@ public class SafetyLessonTests
         Assert.True(Host.RunUntil(() => !car.gameObject.activeSelf, 2.1f));
         Assert.Equal("PutIn", dad.currentState);
         Assert.Equal("c2", Host.Sound(0));
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal(2.49f, dad.transform.localPosition.x, 3);
         Assert.Equal("idle", dad.currentState);
         Assert.Equal("c4", Host.Sound(0));
@@ -513,7 +512,7 @@ public class SafetyLessonTests
             Assert.Equal(0.5f, audio[1].volume);
         }
         Assert.DoesNotContain("ReGame True", Host.Said);
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.True(audio[0].isPlaying && audio[0].clip.name == "again");
 
         c.ResetAll();

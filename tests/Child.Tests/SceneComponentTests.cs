@@ -19,7 +19,6 @@ public class SceneComponentTests
         return g;
     }
     static bool Near(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.01f;
-    static string Playing(AudioSource s) => s.isPlaying ? s.clip.name : null;
 
     // SoundPreloadMgr keeps what it loaded across tests: the same clips are put each time, and a source is checked
     // against what the manager hands out.
@@ -179,13 +178,13 @@ public class SceneComponentTests
                 (Host.Clip("bg", 60), Host.Clip("click"), Host.Clip("fog"), Host.Clip("fog1"), Host.Clip("fog2"), Host.Clip("again"));
         });
         var src = l.GetComponents<AudioSource>();
-        Assert.True(Host.RunUntil(() => Playing(src[1]) == "click", 2.1f));
-        Assert.Equal("bg", Playing(src[0]));
+        Assert.True(Host.RunUntil(() => Host.Playing(src[1]) == "click", 2.1f));
+        Assert.Equal("bg", Host.Playing(src[0]));
         Assert.True(l.female.transform.right.x < -0.9f);   // FogCharMove: she walked into the wall "right" and turned
         Assert.True(Host.RunUntil(() => l.firstXuanqu.activeSelf, 3.1f));
         Host.Tap(l.firstXuanqu);
-        Assert.Equal("fog1", Playing(src[0]));
-        Assert.True(Host.RunUntil(() => Playing(src[2]) == "fog", 3.1f));   // the factory stands and smokes
+        Assert.Equal("fog1", Host.Playing(src[0]));
+        Assert.True(Host.RunUntil(() => Host.Playing(src[2]) == "fog", 3.1f));   // the factory stands and smokes
         Assert.True(Near(l.building_02.transform.localPosition, Vector3.zero));
         Assert.True(l.partObj2.GetComponent<ParticleSystem>().playing);
         Assert.Same(l.tex, l.budling03_01.GetComponent<Renderer>().material.mainTexture);
@@ -193,13 +192,13 @@ public class SceneComponentTests
         Assert.Equal(new Color(.8f, .39f, .59f), l.dirLight.color);
         Host.Tap(l.secondXuanqu);
         Assert.False(l.female.GetComponent<FogCharMove>().enabled);
-        Assert.Equal("fog2", Playing(src[0]));
+        Assert.Equal("fog2", Host.Playing(src[0]));
         Host.Run(9.1f);
         Assert.True(Near(l.female.transform.position, GameObject.Find("First").transform.position));
         Assert.True(Host.RunUntil(() => !l.bird_01.activeSelf, 1));
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 2.1f));
-        Assert.Equal("again", Playing(src[1]));
-        Assert.Null(Playing(src[2]));
+        Assert.Equal("again", Host.Playing(src[1]));
+        Assert.Null(Host.Playing(src[2]));
         l.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(Near(l.female.transform.position, new Vector3(-5, -2, 0)));
@@ -226,7 +225,7 @@ public class SceneComponentTests
         });
         var adu = l.GetComponent<AudioSource>();
         Host.Run(0.02f);
-        Assert.Equal("watch", Playing(adu));
+        Assert.Equal("watch", Host.Playing(adu));
         Assert.True(Host.RunUntil(() => Plays(adu, "common/dianyixia"), 2.1f));
         Host.Tap(l.foods[0]);   // good
         Assert.False(l.foods[0].activeSelf);
@@ -239,11 +238,11 @@ public class SceneComponentTests
         Assert.True(Host.RunUntil(() => ani.currentState == "hungry_15_01", 1.1f));
         Assert.True(Plays(adu, "FoodSafety/unWell_15"));
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 11.1f));
-        Assert.Equal("again", Playing(adu));
+        Assert.Equal("again", Host.Playing(adu));
         l.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(l.foods.All(f => f.activeSelf) && ani.currentState == "New State");
-        Assert.Equal("watch", Playing(adu));
+        Assert.Equal("watch", Host.Playing(adu));
         Assert.True(Host.RunUntil(() => Plays(adu, "common/dianyixia"), 2.1f));
         Assert.Empty(Host.Errors);
     }

@@ -6,13 +6,6 @@ using Xunit;
 
 public class SortingAndCareLessonTests
 {
-    // The clip a lesson's own AudioSource (index i) is playing, or null.
-    static string Own(Component l, int i = 0)
-    {
-        var a = l.GetComponents<AudioSource>()[i];
-        return a.isPlaying ? a.clip.name : null;
-    }
-    static bool Ended() => Host.RunUntil(() => Host.Said.Contains("ReGame True"));
 
     [Fact]
     public void RecycleAR_HintsAfterTheIntroThenSevenJunkTapsBecomeProductsThenReplay()
@@ -32,21 +25,21 @@ public class SortingAndCareLessonTests
             (l.recycleClip1, l.recycleClip2, l.boomClip, l.againPlay) = (Host.Clip("intro", 2), Host.Clip("after"), Host.Clip("boom", 0.5f), Host.Clip("again"));
         });
         Host.Run(0.1f);
-        Assert.Equal("intro", Own(r));
+        Assert.Equal("intro", Host.Own(r));
         Assert.False(made.Any(m => m.activeSelf) || j[0].transform.Find("zhishi_01").gameObject.activeSelf);
 
         // A tap while the intro still plays changes nothing.
         Host.Tap(j[0]);
         Assert.True(j[0].activeSelf);
-        Assert.Equal("intro", Own(r));
+        Assert.Equal("intro", Host.Own(r));
 
         // When the intro ends, the hints show and the second clip plays (PlaySound, mended).
-        Assert.True(Host.RunUntil(() => Own(r) != "intro", 3));
-        Assert.Equal("after", Own(r));
+        Assert.True(Host.RunUntil(() => Host.Own(r) != "intro", 3));
+        Assert.Equal("after", Host.Own(r));
         Assert.True(j.All(b => b.transform.Find("zhishi_01").gameObject.activeSelf));
 
         Host.Tap(j[0]);
-        Assert.Equal("boom", Own(r));
+        Assert.Equal("boom", Host.Own(r));
         Assert.True(grey[0].activeSelf);
         Assert.False(j[0].activeSelf || made[7].activeSelf);
         Host.Run(1);
@@ -55,15 +48,15 @@ public class SortingAndCareLessonTests
         foreach (var b in j.Skip(1)) { Host.Tap(b); Host.Run(0.3f); }
         Host.Run(1);
         Assert.True(made.All(m => m.activeSelf));
-        Assert.True(Ended());
-        Assert.Equal("again", Own(r));
+        Assert.True(Host.Ended());
+        Assert.Equal("again", Host.Own(r));
 
         r.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
-        Assert.Equal("intro", Own(r));
+        Assert.Equal("intro", Host.Own(r));
         Assert.True(j.All(b => b.activeSelf && !b.transform.Find("zhishi_01").gameObject.activeSelf));
         Assert.False(made.Any(m => m.activeSelf));
-        Assert.True(Host.RunUntil(() => Own(r) == "after", 3));
+        Assert.True(Host.RunUntil(() => Host.Own(r) == "after", 3));
         Assert.Empty(Host.Errors);
     }
 
@@ -116,10 +109,10 @@ public class SortingAndCareLessonTests
         // The slowed cars pile up at the road's ends; each meeting spawns the next car behind.
         Assert.True(Host.RunUntil(() => r.state == 2, 15));
         Assert.Equal("road2", Host.Sound(0));
-        Assert.True(Host.RunUntil(() => Own(r) == "car", 10));
-        Assert.True(Ended());
+        Assert.True(Host.RunUntil(() => Host.Own(r) == "car", 10));
+        Assert.True(Host.Ended());
         Assert.Equal("road0", Host.Sound(0));
-        Assert.Null(Own(r));
+        Assert.Null(Host.Own(r));
         var clones = mesh.transform.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n.Contains("(Clone)")).ToList();
         Assert.Contains("car_01(Clone)", clones);
         Assert.Contains("car_02(Clone)", clones);
@@ -174,44 +167,44 @@ public class SortingAndCareLessonTests
         float Outline(int i) => can[i].material.GetFloat("_Outline");
         void Take(params int[] n) { foreach (var i in n) { Host.Tap(g[i - 1]); Host.Run(2.2f); } }
         Host.Run(0.1f);
-        Assert.Equal("ar01", Own(d));
+        Assert.Equal("ar01", Host.Own(d));
         Assert.False(g.Any(Beam));
         Assert.Equal(0, DumpAR1.isRight.color.a);
-        Assert.True(Host.RunUntil(() => Own(d) == "click", 2));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "click", 2));
         Assert.True(Beam(g[6]));
         Assert.Equal(0.15f, Outline(0));
 
         Host.Tap(g[6]);
-        Assert.Equal("right", Own(d));
+        Assert.Equal("right", Host.Own(d));
         Assert.InRange(DumpAR1.isRight.color.a, 0.7f, 0.8f);
         Assert.True(g.Where((x, i) => i != 6).All(Beam));
-        Assert.True(Host.RunUntil(() => Own(d) == "ar02", 2));
-        Assert.True(Host.RunUntil(() => Own(d) == "d1", 2));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "ar02", 2));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "d1", 2));
         Assert.False(g[6].activeSelf);
 
         // Stage 1, the recyclables: four right clips, the fifth "other", and 1, 5, 9 closed.
         Take(6, 2, 3, 4);
         Assert.False(g[5].activeSelf);
         Host.Tap(g[7]);
-        Assert.Equal("other", Own(d));
+        Assert.Equal("other", Host.Own(d));
         Assert.False(g[0].GetComponent<Collider>().enabled);
-        Assert.True(Host.RunUntil(() => Own(d) == "d2", 7));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "d2", 7));
         Assert.Equal(0.15f, Outline(1));
         Take(5);
-        Assert.True(Host.RunUntil(() => Own(d) == "d3", 5));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "d3", 5));
         Assert.Equal((0f, 0.15f), (Outline(1), Outline(2)));
         Take(1, 9);
-        Assert.Equal("ar03", Own(d));
+        Assert.Equal("ar03", Host.Own(d));
         Assert.False(g.Any(x => x.activeSelf));
-        Assert.True(Ended());
-        Assert.Equal("again", Own(d));
+        Assert.True(Host.Ended());
+        Assert.Equal("again", Host.Own(d));
 
         d.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
-        Assert.Equal("ar01", Own(d));
+        Assert.Equal("ar01", Host.Own(d));
         Assert.True(g.All(x => x.activeSelf && x.GetComponent<Collider>().enabled));
         Assert.Equal(new Vector3(-8, -3, 0), g[0].transform.position);
-        Assert.True(Host.RunUntil(() => Own(d) == "click", 2));
+        Assert.True(Host.RunUntil(() => Host.Own(d) == "click", 2));
         Assert.Empty(Host.Errors);
     }
 
@@ -233,21 +226,21 @@ public class SortingAndCareLessonTests
         var hand = d.transform.Find("hand_01(Clone)");
         Assert.True(hand.gameObject.activeSelf && hand.localPosition != new Vector3(3f, 2.22f, -2.75f));
         Assert.True(g.All(x => x.GetComponent<GarbageMove>() != null));
-        Assert.Null(Own(d));
+        Assert.Null(Host.Own(d));
         Assert.Equal(0, DumpAR.isRight.color.a);
 
         // The child's first tap: the hand goes, the first clip plays, the garbage rises, then flies into the can.
         Host.Tap(g[0]);
-        Assert.Equal("d1", Own(d));
+        Assert.Equal("d1", Host.Own(d));
         Assert.False(hand.gameObject.activeSelf);
         Host.Run(1);
         Assert.InRange(g[0].transform.position.y, -1.05f, -0.9f);
         Host.Run(1);
         Assert.False(g[0].activeSelf);
         Assert.InRange(DumpAR.isRight.color.a, 0.7f, 0.8f);
-        Assert.Equal("d2", Own(d));
+        Assert.Equal("d2", Host.Own(d));
         foreach (var x in g.Skip(1)) { Host.Tap(x); Host.Run(2.1f); }
-        Assert.Equal("d3", Own(d));
+        Assert.Equal("d3", Host.Own(d));
         Host.Run(3);
         Assert.Equal((0f, 0f), (DumpAR.isRight.color.a, DumpAR.isWrong.color.a));
 
@@ -297,7 +290,7 @@ public class SortingAndCareLessonTests
         Assert.True(Host.RunUntil(() => w.yu.activeSelf, 12));
         Assert.True(Host.RunUntil(() => w.Toy_2.activeSelf, 12));
         Assert.True(w.shuidi.activeSelf);
-        Assert.True(Ended());
+        Assert.True(Host.Ended());
         Assert.Equal("w9", Host.Sound(0));
         Assert.True(w.Yan.activeSelf);
         Assert.False(w.Toy_2.activeSelf || w.yu.activeSelf);
@@ -338,7 +331,7 @@ public class SortingAndCareLessonTests
         Assert.Equal(0.35f, tooth.material.color.b, 3);
         Assert.Equal(rest, brush.transform.localPosition);
         // TeethAR's VideoReachEndEvent handler is empty: the lesson goes on by its own 31 s timer.
-        Assert.True(Host.RunUntil(() => Own(t) == "t3", 31));
+        Assert.True(Host.RunUntil(() => Host.Own(t) == "t3", 31));
         Assert.False(plane.activeSelf);
         Assert.Equal(LayerMask.NameToLayer("AR"), Layer());
 
@@ -352,17 +345,17 @@ public class SortingAndCareLessonTests
         Assert.False(germs.Any(x => x.activeSelf));
         Assert.Equal(rest, brush.transform.localPosition);
         Assert.True(brush.transform.Find("zhishi_01(Clone)").gameObject.activeSelf);
-        Assert.Equal("t2", Own(t));
+        Assert.Equal("t2", Host.Own(t));
         Assert.Equal(0.59f, tooth.material.color.b, 3);
         Assert.Equal(0, TeethMove.count);
-        Assert.True(Ended());
-        Assert.Equal("t4", Own(t));
+        Assert.True(Host.Ended());
+        Assert.Equal("t4", Host.Own(t));
 
         t.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(plane.activeSelf);
         Assert.Equal(LayerMask.NameToLayer("Hide"), Layer());
-        Assert.True(Host.RunUntil(() => Own(t) == "t3", 31.1f));
+        Assert.True(Host.RunUntil(() => Host.Own(t) == "t3", 31.1f));
         Assert.True(germs.All(x => x.activeSelf));
         Assert.Equal(0.35f, tooth.material.color.b, 3);
         Assert.False(plane.activeSelf);
@@ -386,13 +379,13 @@ public class SortingAndCareLessonTests
         });
         bool Hint(int i) => s[i].transform.GetChild(0).gameObject.activeSelf;
         Host.Run(0.1f);
-        Assert.Equal("e1", Own(e));
+        Assert.Equal("e1", Host.Own(e));
         Assert.Equal("idle_smile_01", zhu.currentState);
         Assert.False(Hint(6) || Hint(0) || s[0].GetComponent<Collider>().enabled || e.yanlei.activeSelf);
         Assert.True(Host.RunUntil(() => Hint(6), 2));
 
         Host.Tap(s[6]);
-        Assert.Equal(("e4", "good"), (Own(e), Own(e, 1)));
+        Assert.Equal(("e4", "good"), (Host.Own(e), Host.Own(e, 1)));
         Assert.Equal("eating_01", zhu.currentState);
         Assert.False(s[6].activeSelf);
         Assert.True(Hint(0) && s[5].GetComponent<Collider>().enabled);
@@ -402,7 +395,7 @@ public class SortingAndCareLessonTests
         Assert.True(zhu.bools["01"]);
         Assert.False(Hint(0));
         Host.Run(1);
-        Assert.Equal("e4", Own(e));
+        Assert.Equal("e4", Host.Own(e));
         Assert.False(s[0].activeSelf);
         foreach (var x in s.Skip(1).Take(4)) { Host.Tap(x); Host.Run(1.2f); }
         Assert.Equal("eating_06", zhu.currentState);
@@ -410,15 +403,15 @@ public class SortingAndCareLessonTests
         Host.Run(1);
         Assert.Equal("idle_spit_01", zhu.currentState);
         Assert.True(Host.RunUntil(() => e.yanlei.activeSelf, 3));
-        Assert.Equal("e3", Own(e));
+        Assert.Equal("e3", Host.Own(e));
         Assert.True(s[5].activeSelf);
         Assert.Equal(new Vector3(0.009f, 0.7f, -0.2523f), s[5].transform.localPosition);
-        Assert.True(Ended());
-        Assert.Equal("again", Own(e, 1));
+        Assert.True(Host.Ended());
+        Assert.Equal("again", Host.Own(e, 1));
 
         e.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
-        Assert.Equal("e1", Own(e));
+        Assert.Equal("e1", Host.Own(e));
         Assert.True(s.All(x => x.activeSelf));
         Assert.Equal(new Vector3(-6, -3, 0), s[0].transform.position);
         Assert.False(e.yanlei.activeSelf || Hint(0) || s[0].GetComponent<Collider>().enabled);

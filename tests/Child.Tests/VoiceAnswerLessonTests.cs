@@ -8,7 +8,6 @@ public class VoiceAnswerLessonTests
     static GameObject R(Component l, string path) { var g = Go(l, path); g.AddComponent<Renderer>(); return g; }
     static Color Col(GameObject g) => g.GetComponent<Renderer>().material.color;
     static void Answer(Component l) => l.gameObject.SendMessage("ReceiveVoice", null);   // the app's voice recogniser
-    static string Own(Component l, int i = 0) { var s = l.GetComponents<AudioSource>()[i]; return s.isPlaying ? s.clip.name : null; }
 
     [Fact]
     public void ElectricityLampTapDarkensTheRoomAndTheSheepWeepsToTheEnd()
@@ -27,11 +26,11 @@ public class VoiceAnswerLessonTests
             e.audClip = Host.Clips("el", 4, 0.5f);
         });
         EngineHost.Step();
-        Assert.Equal("el0", Own(l));
+        Assert.Equal("el0", Host.Own(l));
         Host.Tap(lamp);                                  // before the hint: nothing happens
         Assert.True(lamp.activeSelf && lamp.GetComponent<Collider>().enabled);
         Assert.Equal(Color.white, Col(l.room));
-        Assert.Equal("el0", Own(l));
+        Assert.Equal("el0", Host.Own(l));
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 7.1f));
         Host.Tap(lamp);
         Assert.Equal(Color.black, Col(l.room));
@@ -42,16 +41,16 @@ public class VoiceAnswerLessonTests
         Assert.True(l.star.activeSelf);
         Host.Run(3);
         Assert.True(l.tear.activeSelf && l.followSpot.activeSelf);
-        Assert.Equal("el2", Own(l));
+        Assert.Equal("el2", Host.Own(l));
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 8.1f));
-        Assert.Equal("el3", Own(l));
+        Assert.Equal("el3", Host.Own(l));
 
         l.ResetAll();
         Host.Run(0.2f);
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(car.activeSelf && l.refrigerato.activeSelf && lamp.activeSelf && lamp.GetComponent<Collider>().enabled);
         Assert.Equal(new Color(0.59f, 0.59f, 0.59f), Col(l.room));
-        Assert.Equal("el0", Own(l));
+        Assert.Equal("el0", Host.Own(l));
         Assert.False(l.zhishi.activeSelf);
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 7.1f));
         Assert.Empty(Host.Errors);
@@ -74,13 +73,13 @@ public class VoiceAnswerLessonTests
         EngineHost.Step();                               // Start turns the lesson: put the tappables back apart
         wolf.transform.position = new Vector3(-2, 0, 0);
         spot.transform.position = new Vector3(2, 0, 0);
-        Assert.Equal("d6", Own(l));
+        Assert.Equal("d6", Host.Own(l));
         Assert.False(wolf.activeSelf || l.rings.activeSelf);
         Assert.True(Host.RunUntil(() => l.rings.activeSelf, 6.1f));
-        Assert.Equal("click", Own(l));
+        Assert.Equal("click", Host.Own(l));
         Host.Tap(spot);
         Assert.True(wolf.activeSelf);
-        Assert.Equal("d3", Own(l));
+        Assert.Equal("d3", Host.Own(l));
         Assert.True(Host.RunUntil(() => !l.flour.activeSelf, 10));
         Assert.True(l.somobile.activeSelf);
         Assert.Equal("dizziness_11_01", wolf.GetComponent<Animator>().currentState);
@@ -89,13 +88,13 @@ public class VoiceAnswerLessonTests
         Host.Tap(wolf);
         Assert.False(hint.activeSelf);
         Host.Run(2.3f);
-        Assert.Equal("d5", Own(l));
+        Assert.Equal("d5", Host.Own(l));
         Assert.True(Host.RunUntil(() => !l.rope.activeSelf, 1));
         Assert.Equal("trip_11_02", wolf.GetComponent<Animator>().currentState);
         Assert.True(Host.RunUntil(() => l.start.activeSelf, 2.1f));
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 11.6f));
         Assert.False(l.start.activeSelf);
-        Assert.Equal("again", Own(l));
+        Assert.Equal("again", Host.Own(l));
 
         l.ResetAll();
         EngineHost.Step();
@@ -103,9 +102,9 @@ public class VoiceAnswerLessonTests
         Assert.True(l.flour.activeSelf && l.rope.activeSelf);
         Assert.False(wolf.activeSelf || l.somobile.activeSelf);
         Assert.Equal("reading_11_01", l.tumeimei.GetComponent<Animator>().currentState);
-        Assert.Equal("d6", Own(l));
+        Assert.Equal("d6", Host.Own(l));
         Host.Run(6.1f);
-        Assert.Equal("click", Own(l));
+        Assert.Equal("click", Host.Own(l));
         Assert.Empty(Host.Errors);
     }
 
@@ -124,7 +123,7 @@ public class VoiceAnswerLessonTests
         });
         EngineHost.Step();
         var camel = l.shapi.GetComponent<Animator>();
-        Assert.Equal("thirsty", Own(l));
+        Assert.Equal("thirsty", Host.Own(l));
         Assert.Equal("walk_01", camel.currentState);
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 6.1f));
         Assert.Equal("idle_01", camel.currentState);
@@ -135,14 +134,14 @@ public class VoiceAnswerLessonTests
             Assert.Equal("fetch_01_for", camel.currentState);
             Assert.False(l.zhishi.activeSelf);
             Host.Run(2.1f);
-            if (tap == 1) { Assert.Equal(y - 0.075f, l.water1.transform.position.y, 3); Assert.Equal("dry2", Own(l, 1)); }
+            if (tap == 1) { Assert.Equal(y - 0.075f, l.water1.transform.position.y, 3); Assert.Equal("dry2", Host.Own(l, 1)); }
             if (tap == 2) Assert.False(l.water1.activeSelf || l.water2.activeSelf);
             if (tap < 3) Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 3));
         }
-        Assert.Equal("dry1", Own(l, 1));
+        Assert.Equal("dry1", Host.Own(l, 1));
         Assert.True(camel.bools["talk"] && !camel.bools["drink"]);
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 8.1f));
-        Assert.Equal("again", Own(l, 1));
+        Assert.Equal("again", Host.Own(l, 1));
 
         l.ResetAll();
         EngineHost.Step();
@@ -150,7 +149,7 @@ public class VoiceAnswerLessonTests
         Assert.True(l.water1.activeSelf && l.water2.activeSelf);
         Assert.Equal(y, l.water1.transform.position.y, 3);
         Assert.Equal("walk_01", camel.currentState);
-        Assert.Equal("thirsty", Own(l));
+        Assert.Equal("thirsty", Host.Own(l));
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 6.1f));
         Assert.Empty(Host.Errors);
     }
@@ -280,30 +279,30 @@ public class VoiceAnswerLessonTests
             (h.bgClip, h.againClip) = (Host.Clip("bg"), Host.Clip("again"));
         });
         EngineHost.Step();
-        Assert.Equal("a1", Own(l));
-        Assert.Equal("bg", Own(l, 1));
+        Assert.Equal("a1", Host.Own(l));
+        Assert.Equal("bg", Host.Own(l, 1));
         Host.Run(5.1f);
         Assert.True(l.oldman_05_01.GetComponent<Animator>().bools["oldman1"]);
         Host.Run(2);
-        Assert.Equal("a6", Own(l));
+        Assert.Equal("a6", Host.Own(l));
         Assert.True(Host.RunUntil(() => woman.GetComponent<Animator>().currentState == "trip_01", 16));
         Assert.True(Host.RunUntil(() => l.rings.activeSelf, 2.1f));
-        Assert.Equal("a2", Own(l));
-        Assert.Equal("a5", Own(l, 2));
+        Assert.Equal("a2", Host.Own(l));
+        Assert.Equal("a5", Host.Own(l, 2));
         Host.Tap(woman);
         Assert.False(l.rings.activeSelf);
-        Assert.Equal("a3", Own(l));
+        Assert.Equal("a3", Host.Own(l));
         Assert.True(Host.RunUntil(() => !woman.activeSelf, 7.1f));
-        Assert.Null(Own(l, 2));
+        Assert.Null(Host.Own(l, 2));
         Assert.True(Host.RunUntil(() => !l.car_05_01.activeSelf, 2.1f));
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 5.1f));
-        Assert.Equal("again", Own(l, 2));
+        Assert.Equal("again", Host.Own(l, 2));
 
         l.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(woman.activeSelf && l.oldman_05_01.activeSelf && l.oldman_05_02.activeSelf);
         Assert.Equal(new Vector3(2, 0, 0), woman.transform.localPosition);
-        Assert.Equal("a1", Own(l));
+        Assert.Equal("a1", Host.Own(l));
         Assert.False(l.oldman_05_01.GetComponent<Animator>().bools["oldman1"]);
         Assert.Empty(Host.Errors);
     }
