@@ -112,35 +112,49 @@ namespace UnityEngine
         public bool IsName(string name) => state == name || (state != null && state.EndsWith("." + name));
     }
 
-    /// <summary>The Animator: keeps the current state (played by name), its time and the bool parameters.</summary>
+    /// <summary>The Animator: keeps the current state of each layer (played by name), its time and the bool parameters.</summary>
     public class Animator : Behaviour
     {
-        string state;
-        float startedAt;
+        readonly Dictionary<int, string> state = new Dictionary<int, string>();
+        readonly Dictionary<int, float> startedAt = new Dictionary<int, float>();
         internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public void Play(string stateName) { state = stateName; startedAt = Time.time; }
-        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public void StopPlayback() { }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo
+        public void Play(string stateName)
         {
-            state = Follow(),
-            normalizedTime = state == null ? 0 : (Time.time - startedAt) / EngineHost.ClipLength(state)
-        };
-        internal string currentState => Follow();
+            int layer = EngineHost.Layer(stateName);
+            state[layer] = stateName; startedAt[layer] = Time.time;
+        }
+        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
+        // The controller's bool transitions (EngineHost.SetBoolTransition) are taken when the bool is set true.
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+            if (value && EngineHost.boolTransitions.TryGetValue(name, out var next)) Play(next);
+        }
+        public void StopPlayback() { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string current = Follow(layerIndex);
+            return new AnimatorStateInfo
+            {
+                state = current,
+                normalizedTime = current == null ? 0 : (Time.time - startedAt[layerIndex]) / EngineHost.ClipLength(current)
+            };
+        }
+        internal string currentState => Follow(0);
 
         // The controller's exit-time transitions (EngineHost.SetTransition): a state that has played its length goes on.
-        string Follow()
+        string Follow(int layer)
         {
-            while (state != null && EngineHost.transitions.TryGetValue(state, out var next))
+            state.TryGetValue(layer, out var current);
+            while (current != null && EngineHost.transitions.TryGetValue(current, out var next))
             {
-                float l = EngineHost.ClipLength(state);
-                if (l <= 0 || Time.time - startedAt < l - 1e-4f) break;
-                startedAt += l;
-                state = next;
+                float l = EngineHost.ClipLength(current);
+                if (l <= 0 || Time.time - startedAt[layer] < l - 1e-4f) break;
+                startedAt[layer] += l;
+                state[layer] = current = next;
             }
-            return state;
+            return current;
         }
     }
 

@@ -18,6 +18,9 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         internal static readonly Dictionary<string, float> clipLengths = new Dictionary<string, float>();
         internal static readonly Dictionary<string, string> transitions = new Dictionary<string, string>();
+        internal static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
+        internal static readonly Dictionary<string, string> boolTransitions = new Dictionary<string, string>();
+        static readonly HashSet<GameObject> visible = new HashSet<GameObject>();
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         static GameObject mouseTarget;
         static int frame;
@@ -36,7 +39,8 @@ namespace UnityEngine
                 g.components.ForEach(c => c.destroyed = true);
             }
             roots.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear(); resources.Clear();
-            clipLengths.Clear(); transitions.Clear(); touching.Clear(); Log.Clear();
+            clipLengths.Clear(); transitions.Clear(); layers.Clear(); boolTransitions.Clear(); visible.Clear();
+            touching.Clear(); Log.Clear();
             mouseTarget = null; frame = 0;
             Time.time = 0; Time.deltaTime = 0;
             Input.Clear();
@@ -57,6 +61,11 @@ namespace UnityEngine
         public static void SetClipLength(string clip, float seconds) => clipLengths[clip] = seconds;
         /// <summary>An exit-time transition of the Animator controllers: state goes on to next when it has played its length.</summary>
         public static void SetTransition(string state, string next) => transitions[state] = next;
+        /// <summary>The Animator layer a state is on (0 when not given).</summary>
+        public static void SetLayer(string state, int layer) => layers[state] = layer;
+        internal static int Layer(string state) => layers.TryGetValue(state ?? "", out var l) ? l : 0;
+        /// <summary>A transition from any state of the next state's layer, taken when the bool parameter is set true.</summary>
+        public static void SetBoolTransition(string parameter, string next) => boolTransitions[parameter] = next;
         internal static float ClipLength(string clip) => clipLengths.TryGetValue(clip ?? "", out var l) ? l : 1f;
 
         /// <summary>Presses the mouse (and, with touch, a finger) at a screen point; it is seen from the next frame.</summary>
@@ -107,6 +116,7 @@ namespace UnityEngine
 
             foreach (var b in behaviours)
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate", null);
+            Visibility();
             foreach (var g in AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null).ToList())
                 foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
                     if (b.isActiveAndEnabled) Call(b, "OnWillRenderObject", null);
@@ -142,16 +152,31 @@ namespace UnityEngine
                 Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
             {
                 mouseTarget = hit.collider.gameObject;
-                SendMouse(mouseTarget, "OnMouseDown");
+                SendToActive(mouseTarget, "OnMouseDown");
             }
             if (Input.GetMouseButtonUp(0) && mouseTarget != null)
             {
-                SendMouse(mouseTarget, "OnMouseUp");
+                SendToActive(mouseTarget, "OnMouseUp");
                 mouseTarget = null;
             }
         }
 
-        static void SendMouse(GameObject g, string message)
+        // Culling, as the main camera renders: a renderer's object that comes into or leaves its view hears it once.
+        static void Visibility()
+        {
+            Camera cam = Camera.main;
+            var now = AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null && cam != null).Where(g =>
+            {
+                Vector3 v = cam.WorldToViewportPoint(g.transform.position);
+                return v.z > 0 && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1;
+            }).ToList();
+            foreach (var g in now.Where(g => !visible.Contains(g))) SendToActive(g, "OnBecameVisible");
+            foreach (var g in visible.Where(g => !now.Contains(g)).ToList()) SendToActive(g, "OnBecameInvisible");
+            visible.Clear();
+            visible.UnionWith(now);
+        }
+
+        static void SendToActive(GameObject g, string message)
         {
             foreach (var b in g.GetComponents<MonoBehaviour>())
                 if (b.isActiveAndEnabled) Call(b, message, null);

@@ -407,11 +407,15 @@ public class PlainBranchLessonTests
     public void PhysicalMachine_TreeWindButtonAndBinWhileTheSweeperDrivesToTheEndAndReplayStartsItAgain()
     {
         Host.NewScene();
+        EngineHost.SetLayer("clean", 1);   // the sweeper's second layer cleans when ToClean is set, for 9 s
+        EngineHost.SetBoolTransition("ToClean", "clean");
+        EngineHost.SetClipLength("clean", 9);
+        EngineHost.SetTransition("clean", "empty");
         var pm = Host.Lesson<PhysicalMachine>(l =>
         {
             var g = l.gameObject;
             g.AddComponent<WindZone>();
-            Host.Add<Animator>(g, "color mesh/AR08_che_00");
+            Host.Add<Animator>(g, "color mesh/AR08_che_00").transform.localPosition = new Vector3(-6, 0, 0);
             l.clips = Host.Clips("p", 6, 0.5f);
             l.rings = Objs(g, "ring", 3);
             l.leaves = Objs(g, "leaves/leaf", 2);
@@ -439,11 +443,17 @@ public class PlainBranchLessonTests
         Assert.True(Host.RunUntil(() => pm.rings[1].activeSelf, 6.1f));
         Host.Tap(button);
         Assert.Equal("p2", Host.Sound(0));
-        Assert.True(sweeper.bools["ToClean"]);
+        Assert.True(sweeper.GetCurrentAnimatorStateInfo(1).IsName("clean"));
+        Assert.Equal("move", sweeper.currentState);
+        Assert.True(Host.RunUntil(() => pm.leaves.All(l => l.transform.parent == pm.targetPos), 2.1f));
+        Host.Run(1.5f);
+        Assert.True(pm.leaves.All(l => l.transform.localPosition.magnitude < 0.01f));
+        Assert.False(pm.rings[2].activeSelf);
+        Assert.True(Host.RunUntil(() => pm.rings[2].activeSelf, 4.6f));
         Host.Tap(bin);
         Assert.Equal("p3", Host.Sound(0));
         Assert.True(pm.manures.All(m => m.activeSelf));
-        Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 8));
+        Assert.True(Host.Ended());
         Assert.Equal(("p4", null), (Host.Sound(0), Host.Sound(1)));
         Assert.True(sweeper.transform.localPosition.x > 6);
         Host.Run(1);
@@ -453,7 +463,7 @@ public class PlainBranchLessonTests
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.Equal(("p0", "p5"), (Host.Sound(0), Host.Sound(1)));
         Assert.True(pm.rings[0].activeSelf && pm.manures.All(m => !m.activeSelf));
-        Assert.Equal((0f, 0f), (wind.windMain, sweeper.transform.localPosition.x));
+        Assert.Equal((0f, -6f), (wind.windMain, sweeper.transform.localPosition.x));
         Assert.False(sweeper.bools["ToClean"]);
         Host.Tap(tree);
         Assert.Equal("p1", Host.Sound(0));

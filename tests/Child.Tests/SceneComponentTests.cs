@@ -387,15 +387,22 @@ public class SceneComponentTests
     }
 
     [Fact]
-    public void ObjInCamera_LogsOnlyWhileItsObjectIsNearTheScreensCentre()
+    public void ObjInCamera_LogsNearTheScreensCentreAndOnceWhenItsObjectComesIntoAndLeavesTheView()
     {
         Host.NewScene();
-        var o = At(new GameObject("star"), 1, 0.5f);
+        var o = At(new GameObject("star"), 40, 0);   // off the screen's right edge
+        o.AddComponent<MeshRenderer>();
         o.AddComponent<ObjInCamera>();
+        Host.Run(0.1f);
+        Assert.Empty(EngineHost.Log);
+        At(o, 1, 0.5f);
         Host.Run(0.1f);
         At(o, 4, 0);   // 250 px right of the centre
         Host.Run(0.1f);
         Assert.Equal(5, EngineHost.Log.Count(x => x == "-------------In Camera-----------------"));
+        At(o, 40, 0);
+        Host.Run(0.1f);
+        Assert.Equal(new[] { "OnBecameVisible", "OnBecameInvisible" }, EngineHost.Log.Where(x => x.StartsWith("OnBecame")));
         Assert.Empty(Host.Errors);
     }
 }
