@@ -518,8 +518,14 @@ public class SafetyLessonTests
         c.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.True(hints.All(h => h.activeSelf));
+        Host.Tap(animals[2]);   // too soon, as in the first run
+        Assert.False(video.playing);
+        Host.Run(5);
         Host.Tap(animals[2]);
         Assert.True(video.playing);
+        Host.Run(0.5f);
+        Host.Tap(animals[2]);   // each animal once
+        Assert.False(video.playing);
         Assert.Empty(Host.Errors);
         GetMovieData.Jsoncontent = null;
     }

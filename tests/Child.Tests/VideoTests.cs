@@ -74,6 +74,28 @@ public class VideoTests
     }
 
     [Fact]
+    public void ElevatorFindsItsSectionUnderThePlayedFileAndKeepsThePageHiddenForIt()
+    {
+        Host.NewScene();
+        var e = Host.Lesson<ElevatorSecurity>(l =>
+        {
+            Video(l.transform.parent.gameObject, "BS0211MK2017", "BS0211MK2017.mp4", 3000, 1000);
+            l.clips = Host.Clips("clip", 4);
+            l.rings = Host.Child(l.gameObject, "ring");
+            l.lights = new GameObject[0];
+            l.spring = Host.Child(l.gameObject, "spring");
+        });
+        Host.Run(0.1f);
+        Assert.Equal((3000, 1000), (e.moviePosition, e.duration));
+        Host.Run(0.9f);
+        Assert.Equal(LayerMask.NameToLayer("Hide"), e.gameObject.layer);
+        Assert.True(Host.RunUntil(() => Host.Sound(1) == "clip3", 0.3f));
+        Assert.Equal(LayerMask.NameToLayer("AR"), e.gameObject.layer);
+        GetMovieData.Jsoncontent = null;
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void RoadCrossingReplaysItsVideoBeforeItsStory()
     {
         Host.NewScene();

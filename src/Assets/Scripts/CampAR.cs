@@ -174,10 +174,10 @@ public class CampAR : ARLogicBase
         zhishiShaPi.SetActive(true);
         zhishiTu.SetActive(true);
         zhishiMiao.SetActive(true);
-        zhu = false;
-        miao = false;
-        shapi = false;
-        tu = false;
+        zhu = true;
+        miao = true;
+        shapi = true;
+        tu = true;
     }
 
     void ClearEvent()

@@ -40,7 +40,7 @@ public class ElevatorSecurity : ARLogicBase
 			hasMovie = true;
 			plane = transform.parent.Find("Plane").GetComponent<PlayMovie>();
 
-			MovieData.GetData(GetMovieData.Jsoncontent, transform.parent.name+".mp4","zhuxiaopang", out moviePosition, out duration);
+			MovieData.GetData(GetMovieData.Jsoncontent, transform.parent.name.Replace("(Clone)","")+".mp4","zhuxiaopang", out moviePosition, out duration);
 			plane.position = moviePosition;
 			plane.duration = duration;
 			plane.StartPlay();
