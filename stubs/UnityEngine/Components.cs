@@ -115,15 +115,10 @@ namespace UnityEngine
     /// <summary>The Animator: keeps the current state of each layer (played by name), its time and the bool parameters.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, string> state = new Dictionary<int, string>();
-        readonly Dictionary<int, float> startedAt = new Dictionary<int, float>();
+        readonly Dictionary<int, (string state, float startedAt)> layers = new Dictionary<int, (string, float)>();
         internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public void Play(string stateName)
-        {
-            int layer = EngineHost.Layer(stateName);
-            state[layer] = stateName; startedAt[layer] = Time.time;
-        }
+        public void Play(string stateName) => layers[EngineHost.Layer(stateName)] = (stateName, Time.time);
         public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
         // The controller's bool transitions (EngineHost.SetBoolTransition) are taken when the bool is set true.
         public void SetBool(string name, bool value)
@@ -134,25 +129,24 @@ namespace UnityEngine
         public void StopPlayback() { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            string current = Follow(layerIndex);
+            var current = Follow(layerIndex);
             return new AnimatorStateInfo
             {
-                state = current,
-                normalizedTime = current == null ? 0 : (Time.time - startedAt[layerIndex]) / EngineHost.ClipLength(current)
+                state = current.state,
+                normalizedTime = current.state == null ? 0 : (Time.time - current.startedAt) / EngineHost.ClipLength(current.state)
             };
         }
-        internal string currentState => Follow(0);
+        internal string currentState => Follow(0).state;
 
         // The controller's exit-time transitions (EngineHost.SetTransition): a state that has played its length goes on.
-        string Follow(int layer)
+        (string state, float startedAt) Follow(int layer)
         {
-            state.TryGetValue(layer, out var current);
-            while (current != null && EngineHost.transitions.TryGetValue(current, out var next))
+            layers.TryGetValue(layer, out var current);
+            while (current.state != null && EngineHost.transitions.TryGetValue(current.state, out var next))
             {
-                float l = EngineHost.ClipLength(current);
-                if (l <= 0 || Time.time - startedAt[layer] < l - 1e-4f) break;
-                startedAt[layer] += l;
-                state[layer] = current = next;
+                float l = EngineHost.ClipLength(current.state);
+                if (l <= 0 || Time.time - current.startedAt < l - 1e-4f) break;
+                layers[layer] = current = (next, current.startedAt + l);
             }
             return current;
         }

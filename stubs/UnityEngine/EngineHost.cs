@@ -116,8 +116,9 @@ namespace UnityEngine
 
             foreach (var b in behaviours)
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate", null);
-            Visibility();
-            foreach (var g in AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null).ToList())
+            var rendered = AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null).ToList();
+            Visibility(rendered);
+            foreach (var g in rendered)
                 foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
                     if (b.isActiveAndEnabled) Call(b, "OnWillRenderObject", null);
             RunCoroutines(true);
@@ -162,19 +163,16 @@ namespace UnityEngine
         }
 
         // Culling, as the main camera renders: a renderer's object that comes into or leaves its view hears it once.
-        static void Visibility()
+        static void Visibility(List<GameObject> rendered)
         {
             Camera cam = Camera.main;
-            var now = AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null && cam != null).Where(g =>
-            {
-                Vector3 v = cam.WorldToViewportPoint(g.transform.position);
-                return v.z > 0 && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1;
-            }).ToList();
-            foreach (var g in now.Where(g => !visible.Contains(g))) SendToActive(g, "OnBecameVisible");
-            foreach (var g in visible.Where(g => !now.Contains(g)).ToList()) SendToActive(g, "OnBecameInvisible");
+            var now = rendered.Where(g => cam != null && InView(cam.WorldToViewportPoint(g.transform.position))).ToHashSet();
+            foreach (var g in now.Except(visible).ToList()) SendToActive(g, "OnBecameVisible");
+            foreach (var g in visible.Except(now).ToList()) SendToActive(g, "OnBecameInvisible");
             visible.Clear();
             visible.UnionWith(now);
         }
+        static bool InView(Vector3 v) => v.z > 0 && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1;
 
         static void SendToActive(GameObject g, string message)
         {
