@@ -137,10 +137,14 @@ namespace DG.Tweening
 
         internal static List<Tween> Of(UnityEngine.Object target) => tweens.FindAll(t => ReferenceEquals(t.target, target));
 
+        // Stops every tween of target where it stands; their OnComplete is not called.
+        internal static int Kill(UnityEngine.Object target) => tweens.RemoveAll(t => ReferenceEquals(t.target, target));
+
         void Update()
         {
             foreach (var tween in tweens.ToArray())
             {
+                if (!tweens.Contains(tween)) continue;   // killed by an earlier tween's OnComplete this frame
                 if (tween.target == null) { tweens.Remove(tween); continue; }
                 if (tween.madeAt == Time.time) continue;
                 if (!tween.Advance(Time.deltaTime)) continue;
@@ -256,6 +260,9 @@ namespace DG.Tweening
             foreach (var tween in found) tween.Rewind(includeDelay);
             return found.Count;
         }
+
+        public static int DOKill(this Component target) => DOTweenUpdater.Kill(target);
+        public static int DOKill(this Material target) => DOTweenUpdater.Kill(target);
 
         public static TweenerCore<Color, Color, ColorOptions> DOColor(this Material m, Color endValue, float duration) =>
             Tween.Make<Color, Color, ColorOptions, Color>(m, duration, () => m.color, c => m.color = c, _ => endValue, Lerp);
