@@ -61,6 +61,7 @@ public class ColouringTests
     public void TheColouringFollowsTheCameraAndIsKeptWhileTheModelIsFixed()
     {
         var lesson = ColouredPage(out var meshes);
+        page.transform.position = new Vector3(0.2f, 0, 0.1f);   // off the world's centre, frame after frame
         Vector3 first = render.transform.position, second = first + new Vector3(0.5f, 0, 0.4f);
         Host.Run(0.1f);
         foreach (var mat in meshes)

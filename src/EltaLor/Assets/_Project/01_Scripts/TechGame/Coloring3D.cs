@@ -105,8 +105,8 @@ public class Coloring3D : MonoBehaviour
 
         for (int i = 0; i < marks.Length; ++i)
         {
-            marks[i] = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 reuslt = AdjustUV(rendercamera.WorldToViewportPoint(marks[i]));
+            Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
+            Vector4 reuslt = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string name = string.Format("p{0}", i);
             cubeMat.SetVector(name, reuslt);
 
@@ -142,8 +142,8 @@ public class Coloring3D : MonoBehaviour
         if (marks == null) return;
         for (int i = 0; i < marks.Length; ++i)
         {
-            marks[i] = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 reuslt = AdjustUV(rendercamera.WorldToViewportPoint(marks[i]));
+            Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
+            Vector4 reuslt = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string name = string.Format("p{0}", i);
             cubeMat.SetVector(name, reuslt);
 
