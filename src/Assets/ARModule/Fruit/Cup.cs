@@ -249,6 +249,9 @@ public class Cup : ARLogicBase {
     } 
     public override void ResetAll()
     { 
+        CancelInvoke();
+        loveCup.transform.DOKill();
+        cup.transform.DOKill();
         if (screen)
         {
             screen.SendMessage("ReGame", false);
@@ -289,7 +292,7 @@ public class Cup : ARLogicBase {
         normalCups[0].transform.localScale = normalCupPreScale;
 
         loveCup.transform.localPosition = loveCupPrePos;
-        gas.SetActive(false);
+        gas.SetActive(true);
         cloud.SetActive(false);
         loveCup.transform.GetComponent<Renderer>().material.color = color;
         index = 1;
