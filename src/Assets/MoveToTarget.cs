@@ -17,7 +17,8 @@ public class MoveToTarget : MonoBehaviour {
 			return;
         if(FixObj) return;
         
-		ARCameraBaseBehaviour ARCamera = GameObject.Find("ARCamera").GetComponent<ARCameraBaseBehaviour>();
+		GameObject ARCameraObj = GameObject.Find("ARCamera");
+		ARCameraBaseBehaviour ARCamera = ARCameraObj ? ARCameraObj.GetComponent<ARCameraBaseBehaviour>() : null;
 		if (ARCamera) {     
 			ARCamera.WorldCenter = ARCameraBaseBehaviour.CenterMode.Camera; 		
 		}
@@ -29,7 +30,8 @@ public class MoveToTarget : MonoBehaviour {
 	}
 	
 	void OnDisable() {
-		ARCameraBaseBehaviour ARCamera = GameObject.Find("ARCamera").GetComponent<ARCameraBaseBehaviour>();
+		GameObject ARCameraObj = GameObject.Find("ARCamera");
+		ARCameraBaseBehaviour ARCamera = ARCameraObj ? ARCameraObj.GetComponent<ARCameraBaseBehaviour>() : null;
 		if(ARCamera) {
 			ARCamera.WorldCenter = ARCameraBaseBehaviour.CenterMode.FirstTarget;
 		}
