@@ -57,7 +57,7 @@ public class CreateARTexture : MonoBehaviour
             {
                 print("device.CameraSize null");
             }
-            renderTexture = new RenderTexture((int)texW, (int)texH, -50);
+            renderTexture = new RenderTexture((int)texW, (int)texH, 24);
         }
 
         if (myTexture2D == null)
