@@ -157,7 +157,7 @@ public class NotBadFood : ARLogicBase
             foreach (var item in xijunAnim)
             {
                 item.transform.DOScale(0, 1f);
-                item.transform.DOMoveX(item.transform.localPosition.x + Random.Range(-0.1f, 0.1f), 1);
+                item.transform.DOLocalMoveX(item.transform.localPosition.x + Random.Range(-0.1f, 0.1f), 1);
             }
 
             freshLight.isFinish = true;
