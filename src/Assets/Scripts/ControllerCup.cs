@@ -35,7 +35,7 @@ public class ControllerCup : MonoBehaviour
             Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
             Vector3 mousePos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, screenPos.z));
             Vector3 offset = transform.position - mousePos;
-            while (Input.GetMouseButton(0))
+            while (Input.GetMouseButton(0) && canDrag)
             {
                 transform.position = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, screenPos.z)) + offset;
                 yield return new WaitForFixedUpdate();
