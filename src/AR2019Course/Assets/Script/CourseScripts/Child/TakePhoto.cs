@@ -171,6 +171,7 @@ public class TakePhoto : ARLogicBase
             plane.gameObject.SetActive(true);
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
             plane.StartPlay();
+            index = 0;
         }
         else
         {
