@@ -122,7 +122,7 @@ public class PlainBranchLessonTests
         Assert.Equal("s1", Host.Sound(0));
         Assert.Equal("walk", Anim());
         Assert.True(On("star") && On("trees"));
-        Assert.Null(snail.transform.Find("color mesh/yun_01"));   // the cloud is gone
+        Assert.False(On("color mesh/yun_01"));   // the cloud is gone
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), 10));
         Assert.Equal(("s2", null), (Host.Sound(0), Host.Sound(1)));
         Assert.True(walker.localPosition.x < -4);

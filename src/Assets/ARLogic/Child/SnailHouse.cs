@@ -94,7 +94,7 @@ public class SnailHouse : ARLogicBase {
 					script.PlayAudioClip (clips [1], 0, false);
 					star.SetActive (true);
 					trees.SetActive (true);
-					GameObject.Destroy (cloudy);
+					cloudy.SetActive (false);
 
 					foreach (var item in bgGrounds) {
 						item.transform.DOLocalMoveX (30, 8);
@@ -153,6 +153,7 @@ public class SnailHouse : ARLogicBase {
 		Camera.main.clearFlags = CameraClearFlags.SolidColor;
 		star.SetActive (false);
 		trees.SetActive (false);
+		cloudy.SetActive (true);
 		rings [0].SetActive (true);
 		rings [1].SetActive (false);
 		index = 1;
