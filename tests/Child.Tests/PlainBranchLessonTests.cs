@@ -399,6 +399,15 @@ public class PlainBranchLessonTests
         Assert.Equal(Vector3.one, ar.Wrong1.transform.parent.localScale);
         Assert.True(Host.RunUntil(() => ar.StoryClick1.activeSelf, 1));
         Assert.True(cat.IsPlaying("idel_01"));
+        foreach (var story in new[] { ar.Story1, ar.Story2 }) { Host.Tap(story); Host.Run(1.1f); }
+        Host.Tap(sel[0].gameObject);
+        Host.Run(0.6f);
+        Host.Tap(sel[2].gameObject);
+        Assert.True(Host.RunUntil(() => Host.Sound(0) == "a8", 3));
+        ar.ResetAll();   // in the cat's change: it does not come after the replay
+        Host.Run(11);
+        Assert.True(ar.Cat_Obj.activeSelf && !ar.Cat_Obj2.activeSelf);
+        Assert.Equal(1, Host.Said.Count(s => s == "ReGame True"));
         Assert.Empty(Host.Errors);
         GetMovieData.Jsoncontent = null;
     }
@@ -467,6 +476,11 @@ public class PlainBranchLessonTests
         Assert.False(sweeper.bools["ToClean"]);
         Host.Tap(tree);
         Assert.Equal("p1", Host.Sound(0));
+        pm.ResetAll();   // before the tree's ring: the first step stays
+        Host.Run(6.1f);
+        Assert.False(pm.rings[1].activeSelf);
+        Host.Tap(tree);
+        Assert.Equal("p1", Host.Sound(0));
         Assert.Empty(Host.Errors);
     }
 
@@ -505,7 +519,7 @@ public class PlainBranchLessonTests
         Drag(hat.gameObject, hat.position + new Vector3(0, 1.2f, 0));
         Assert.True(Host.RunUntil(() => !sc.Arrow.activeSelf, 5));   // the hat is in place
         Assert.True(sc.rings[1].activeSelf);
-        Assert.Equal(new Vector3(0, 0.36f, -0.051f), hat.localPosition);
+        Assert.Equal(new Vector3(-0.171f, -0.027f, 0), hat.localPosition);
 
         Host.Tap(hat.gameObject);
         Assert.Equal("x2", Host.Sound(0));
@@ -526,6 +540,12 @@ public class PlainBranchLessonTests
         Assert.Equal(new Vector3(1, 0, -1), hat.localPosition);
         Assert.True(Host.RunUntil(() => sc.rings[0].activeSelf, 8));
         Assert.Equal("x4", Host.Sound(0));
+        Host.Tap(shapi);
+        Host.Run(0.5f);
+        sc.ResetAll();   // while the hat rises: it stays down and its step does not come
+        Host.Run(5.1f);
+        Assert.Equal(new Vector3(1, 0, -1), hat.localPosition);
+        Assert.False(sc.rings[1].activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -583,6 +603,12 @@ public class PlainBranchLessonTests
         Assert.True(sr.lights[1].activeSelf && !sr.lights[2].activeSelf && !sr.rings[4].activeSelf);
         Assert.True(Host.RunUntil(() => sr.rings[0].activeSelf, 1));
         Assert.Equal("r1", Host.Sound(0));
+        Host.Tap(box);
+        Host.Tap(sr.rings[4].transform.parent.gameObject);
+        Assert.True(Host.RunUntil(() => walker.currentState == "idle", 1));
+        sr.ResetAll();   // while the road moves: it stays put
+        Host.Run(1);
+        Assert.Equal(0f, sr.Roads[0].transform.position.z);
         Assert.Empty(Host.Errors);
     }
 }

@@ -59,6 +59,7 @@ public class VideoTests
             if (round == 1) lesson.ResetAll();
             Host.Run(0.1f);
             Assert.True(video.playing);
+            Assert.Equal(0f, lesson.transform.Find("color mesh/AR08_che_00").localPosition.x);   // the sweeper waits for the video
             Assert.Equal(hide, model.layer);
             Assert.False(lesson.rings[0].activeSelf);
             Assert.True(Host.RunUntil(() => lesson.rings[0].activeSelf, 3));
@@ -120,6 +121,7 @@ public class VideoTests
             if (round == 1) lesson.ResetAll();
             Host.Run(0.1f);
             Assert.True(video.playing);
+            Assert.Equal((Vector3.zero, null), (lesson.cars[0].transform.localPosition, Host.Sound(0)));   // no cars during the video
             Assert.NotEqual("clip3", Host.Sound(1));
             Assert.True(Host.RunUntil(() => Host.Sound(1) == "clip3", 2));
             Assert.Equal("clip1", Host.Sound(0));

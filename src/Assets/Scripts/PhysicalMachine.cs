@@ -250,6 +250,7 @@ public class PhysicalMachine : ARLogicBase
             screen.gameObject.SendMessage("ReGame", false);
         }
 
+        CancelInvoke();
         canFillerPlay = false;
         index = 1;
         foreach (GameObject g in rings)
@@ -258,6 +259,7 @@ public class PhysicalMachine : ARLogicBase
         }
         if (hasMovie)
         {
+            canMove = false;
             plane.gameObject.SetActive(true);
             plane.StartPlay();
             plane.SetAllLayer(transform.parent.GetChild(0).GetChild(0), "Hide");
@@ -285,6 +287,7 @@ public class PhysicalMachine : ARLogicBase
         for (int i = 0; i < leavesPos.Length; i++)
         {
             print("树叶恢复原位");
+            leaves[i].transform.DOKill();
             leaves[i].transform.parent = leafParent;
             leaves[i].transform.localPosition = leavesPos[i];
             leaves[i].transform.localRotation = leaveaRotate[i];

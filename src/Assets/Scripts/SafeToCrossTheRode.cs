@@ -322,6 +322,9 @@ public class SafeToCrossTheRode : ARLogicBase
 
         if (hasMovie)
         {
+            carCanMoveleft = false;
+            carCannMoveforward = false;
+            PeoPleCanMove = false;
             plane.gameObject.SetActive(true);
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
             plane.StartPlay();
@@ -337,6 +340,7 @@ public class SafeToCrossTheRode : ARLogicBase
             script.PlayAudioClip(clips[3],1,true);
         }
         index = 1;
+        roadCanMove = false;
         foreach (GameObject g in rings)
         {
             g.SetActive(false);

@@ -194,7 +194,7 @@ public class Secret : ARLogicBase
             ctrlHat.isFinish = false;
         }
 
-        if (hat[1].transform.localPosition.z > -0.05f)
+        if ((index == 2 || index == 3) && hat[1].transform.localPosition.z > -0.05f)
         {
             ctrlHat.isFinish = true;
             hat[1].transform.localPosition = new Vector3(0f, 0.36f, -0.051f);
@@ -232,7 +232,10 @@ public class Secret : ARLogicBase
             screen.SendMessage("ReGame", false);
         }
 
+        CancelInvoke();
         canFillerPlay =false;
+        isStartPlay = false;
+        timer = 0;
         if (hasMovie)
         {
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
@@ -251,10 +254,13 @@ public class Secret : ARLogicBase
 
         index = 1;
         ctrlHat.isFinish = false;
+        ctrlHat.canDrag = false;
         for (int i = 0; i < hat.Length; i++)
         {
+            hat[i].DOKill();
             hat[i].localPosition = prePos_Hat[i];
         }
+        ball.DOKill();
         ball.position = prePos_Ball;
 
 

@@ -230,9 +230,18 @@ public class AR_5 : ARLogicBase {
             screen.SendMessage("ReGame", false);
         }
 
+		CancelInvoke ();
 		SelNum = 0;
 		State = 0;		
 		isPlayer = false;
+		isOpen = false;
+		isPlayingAtPos = false;
+		timer = 0f;
+		CommonVideo.Stop ();
+		CommonVideo.Close ();
+		script.PlayAudioClip (clips [10], 1, true);
+		bothAreRight = false;
+		ToChange = false;
 		CanClick = false;
 		isMove = false;
 		rightObj.Clear ();
@@ -240,10 +249,16 @@ public class AR_5 : ARLogicBase {
 
 		foreach (KeyValuePair<string,Vector3> item in oldPos) {
 			GameObject obj = GameObject.Find (item.Key);
-			if (obj != null)
+			if (obj != null) {
+				obj.transform.DOKill ();
 				obj.transform.localPosition = item.Value;
+			}
 		}
 
+		Wrong1.transform.parent.DOKill ();
+		Wrong2.transform.parent.DOKill ();
+		RightSel1.transform.Find ("Check").gameObject.SetActive (false);
+		RightSel2.transform.Find ("Check").gameObject.SetActive (false);
 		Wrong1.transform.parent.localPosition = WrongPrePos [0];
 		Wrong2.transform.parent.localPosition = WrongPrePos [1];
 		Wrong2.transform.parent.localScale = PreScale;
