@@ -129,6 +129,18 @@ public class SortingAndCareLessonTests
         Assert.True(building.GetComponent<BoxCollider>().enabled);
         Assert.Equal((0, 0), (r.state, r.rightNum));
         Assert.True(Host.RunUntil(() => r.roadClick.activeSelf, 18.1f));
+
+        // Play again while the hint shows, then 7 s after the tap: no stale hint, car sound or end.
+        r.ResetAll();
+        Assert.False(r.roadClick.activeSelf);
+        Assert.True(Host.RunUntil(() => r.roadClick.activeSelf, 18.1f));
+        Host.Tap(building);
+        Host.Run(7);
+        Assert.Equal("car", Host.Own(r));
+        r.ResetAll();
+        Assert.Null(Host.Own(r));
+        Host.Run(20);
+        Assert.Single(Host.Said, "ReGame True");
         Assert.Empty(Host.Errors);
     }
 
@@ -205,6 +217,15 @@ public class SortingAndCareLessonTests
         Assert.True(g.All(x => x.activeSelf && x.GetComponent<Collider>().enabled));
         Assert.Equal(new Vector3(-8, -3, 0), g[0].transform.position);
         Assert.True(Host.RunUntil(() => Host.Own(d) == "click", 2));
+
+        // Play again while garbage7 flies: no beam shows, and it stays in place.
+        Host.Tap(g[6]);
+        Host.Run(0.5f);
+        d.ResetAll();
+        Assert.False(g.Any(Beam));
+        Host.Run(2);
+        Assert.True(g[6].activeSelf);
+        Assert.Equal(new Vector3(4, -3, 0), g[6].transform.position);
         Assert.Empty(Host.Errors);
     }
 
@@ -224,6 +245,7 @@ public class SortingAndCareLessonTests
         });
         Host.Run(0.5f);
         var hand = d.transform.Find("hand_01(Clone)");
+        Assert.Equal(Quaternion.Euler(-55, -78, 0), hand.localRotation);
         Assert.True(hand.gameObject.activeSelf && hand.localPosition != new Vector3(3f, 2.22f, -2.75f));
         Assert.True(g.All(x => x.GetComponent<GarbageMove>() != null));
         Assert.Null(Host.Own(d));
@@ -371,7 +393,8 @@ public class SortingAndCareLessonTests
         var e = Host.Lesson<EatSnacksAR>(l =>
         {
             var g = l.gameObject;
-            s = Enumerable.Range(1, 7).Select(i => { var b = Host.Box(g, "snacks_09_0" + i, i * 2 - 8, -3); Host.Child(b, "hint"); return b; }).ToArray();
+            // Snack 7's only collider is the one Start adds.
+            s = Enumerable.Range(1, 7).Select(i => { var b = i < 7 ? Host.Box(g, "snacks_09_0" + i, i * 2 - 8, -3) : Host.Child(g, "snacks_09_07"); Host.Child(b, "hint"); return b; }).ToArray();
             (l.snacks1, l.snacks2, l.snacks3, l.snacks4, l.snacks5, l.snacks6, l.snacks7) = (s[0], s[1], s[2], s[3], s[4], s[5], s[6]);
             zhu = Host.Add<Animator>(g, "zhuxiaopang");
             (l.zhuxiaopang, l.yanlei) = (zhu.gameObject, Host.Child(g, "yanlei"));
@@ -412,10 +435,22 @@ public class SortingAndCareLessonTests
         e.ResetAll();
         Assert.Equal("ReGame False", Host.Said.Last());
         Assert.Equal("e1", Host.Own(e));
+        Assert.Null(Host.Own(e, 1));
         Assert.True(s.All(x => x.activeSelf));
         Assert.Equal(new Vector3(-6, -3, 0), s[0].transform.position);
         Assert.False(e.yanlei.activeSelf || Hint(0) || s[0].GetComponent<Collider>().enabled);
         Assert.True(Host.RunUntil(() => Hint(6), 2.1f));
+
+        // Play again while snack 1 flies to the mouth: it goes back, and no snack hides after.
+        Host.Run(2);
+        Host.Tap(s[6]);
+        Host.Tap(s[0]);
+        Assert.Equal("eating_02", zhu.currentState);
+        Host.Run(0.3f);
+        e.ResetAll();
+        Host.Run(2);
+        Assert.True(s.All(x => x.activeSelf));
+        Assert.Equal(new Vector3(-6, -3, 0), s[0].transform.position);
         Assert.Empty(Host.Errors);
     }
 }

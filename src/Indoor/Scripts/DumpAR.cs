@@ -77,7 +77,7 @@ public class DumpAR : MonoBehaviour {
         garbage9.AddComponent<GarbageMove>();
         hand = Instantiate(Resources.Load("hand_01") as GameObject);
         hand.transform.SetParent(transform);
-        hand.transform.localRotation = new Quaternion(-55, -78, 0, 0);
+        hand.transform.localRotation = Quaternion.Euler(-55, -78, 0);
         hand.transform.localPosition = new Vector3(3f, 2.22f, -2.75f);
         hand.transform.DOLocalMove(new Vector3(2.3f, 4f, 0.4f), 2f).SetLoops(-1);
         CreateImage();

@@ -109,6 +109,12 @@ public class EatSnacksAR : ARLogicBase {
 
 	public override void ResetAll()
 	{
+		StopAllCoroutines();
+		foreach (GameObject snack in new GameObject[] { snacks1, snacks2, snacks3, snacks4, snacks5, snacks6, snacks7 })
+		{
+			snack.transform.DOKill();
+		}
+		audEat1.Stop();
 		var screen = GameObject.Find("UIScreen(Clone)");
 		if (screen)
 		{
@@ -261,12 +267,12 @@ public class EatSnacksAR : ARLogicBase {
 		if(audEat.clip == eatClip1 && audEat.isPlaying)
 		{
 			snacks7.transform.GetChild(0).gameObject.SetActive(false);
-			snacks7.GetComponent<Collider>().enabled = true;
+			snacks7.GetComponent<Collider>().enabled = false;
 		}
 		else
 		{
 			snacks7.transform.GetChild(0).gameObject.SetActive(true);
-			snacks7.GetComponent<Collider>().enabled = false;
+			snacks7.GetComponent<Collider>().enabled = true;
 		}
 		
 		if (Input.GetMouseButtonDown(0))

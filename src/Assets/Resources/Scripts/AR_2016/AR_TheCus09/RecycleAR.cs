@@ -57,6 +57,7 @@ public class RecycleAR : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
         GameObject SC = GameObject.Find("UIScreen(Clone)");
         if (SC)
         {
@@ -76,6 +77,14 @@ public class RecycleAR : ARLogicBase
         bottle_07_03.SetActive(false);
         box_07_02.SetActive(false);
         bulb_07_01.SetActive(false);
+
+        bulkGrey1.SetActive(false);
+        bulkGrey2.SetActive(false);
+        bulkGrey3.SetActive(false);
+        bulkGrey4.SetActive(false);
+        bulkGrey5.SetActive(false);
+        bulkGrey6.SetActive(false);
+        bulkGrey7.SetActive(false);
 
         vase_07_02.SetActive(true);
         badminton_07_01.SetActive(true);

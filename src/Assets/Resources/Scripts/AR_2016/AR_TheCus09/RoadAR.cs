@@ -206,7 +206,7 @@ public class RoadAR : ARLogicBase {
 
 
         //播放语音
-        if (state == 0 && !script.IsPlaying() && oneClick)
+        if (state == 0 && script != null && !script.IsPlaying() && oneClick)
         {
             PlayVoice(clips[3]);
             state = -1;
@@ -255,6 +255,9 @@ public class RoadAR : ARLogicBase {
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        audCar.Stop();
+        roadClick.SetActive(false);
         PlayVoice(clips[3]);
         StartCoroutine("WaitCanClick", 18f);
         GameObject screen = GameObject.Find("UIScreen(Clone)");

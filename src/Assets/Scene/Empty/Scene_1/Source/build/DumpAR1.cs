@@ -171,6 +171,12 @@ public class DumpAR1 : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        foreach (GameObject item in new GameObject[] { garbage1, garbage2, garbage3, garbage4, garbage5, garbage6, garbage7, garbage8, garbage9 })
+        {
+            item.transform.DOKill();
+            item.transform.GetChild(1).gameObject.SetActive(false);
+        }
         RePosition();
         dumpAudioSource.clip = dumpAR01;
         dumpAudioSource.Play();
