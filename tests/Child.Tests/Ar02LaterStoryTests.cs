@@ -135,6 +135,20 @@ public class Ar02LaterStoryTests
         Assert.True(monkey.activeSelf && l.transform.Find("fk02_11/huabi_01").gameObject.activeSelf);
         Assert.Equal("talk01", anim.currentState);
         Assert.True(Heard("c0", 4));
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", 12));
+        l.ResetAll();                           // replay while recording: no microphone, the old timers do not fire
+        Assert.False(l.huaTong.activeSelf);
+        Host.Run(40);
+        Assert.Equal("ProgressBar True", Host.Said.Last());
+        l.Skill();
+        Assert.True(Host.RunUntil(() => l.Ring.activeSelf, 1));
+        Host.Tap(box);
+        Assert.True(Host.RunUntil(() => anim.currentState == "run", 5));
+        l.ResetAll();                           // replay mid-run: no pinwheel, no drift, no clock
+        Assert.False(l.transform.Find("fk02_11/fk02_11_01").gameObject.activeSelf);
+        Host.Run(4);
+        Assert.Equal(Vector3.zero, monkey.transform.localPosition);
+        Assert.False(l.transform.Find("fk02_11_zhongbiao").gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -181,10 +195,19 @@ public class Ar02LaterStoryTests
         Assert.True(Told("ReGame True", 7));
         Assert.Equal("c6", Host.Sound(0));
 
+        l.transform.parent.position = Vector3.one;
         l.ResetAll();
         Assert.True(shapi.activeSelf && l.huabi.activeSelf && !model.activeSelf);
+        Assert.Equal(Vector3.zero, shapi.transform.localPosition);
         Assert.True(Host.RunUntil(() => effect.activeSelf, 4));
+        l.ResetAll();                           // replay mid-drawing: the old flight does not ask
+        Host.Run(6);
+        Assert.False(l.huaTong.activeSelf);
         Assert.True(Heard("c0", 7));
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", 13));
+        l.ResetAll();                           // replay while recording: the old timers do not fire
+        Host.Run(40);
+        Assert.Equal("ProgressBar True", Host.Said.Last());
         Assert.Empty(Host.Errors);
     }
 
@@ -404,6 +427,23 @@ public class Ar02LaterStoryTests
         Assert.Equal(l.pos1.transform.position, l.Water.transform.position);
         Assert.Equal(Vector3.zero, l.FixdedPosition.transform.localPosition);
         Assert.True(Heard("v0", 3));
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", 13));
+        l.Skill();
+        l.ResetAll();                           // replay before the prompt: it does not show
+        Host.Run(6);
+        Assert.False(l.Click.activeSelf);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", 13));
+            l.Skill();
+            Assert.True(Host.RunUntil(() => l.Click.activeSelf, 6));
+            Host.Tap(sheep);
+            if (i == 1) Assert.True(Heard("v14", 7));
+            l.ResetAll();                       // replay before the bath, then while the water flows: the story stops
+            Host.Run(4);
+            Assert.False(l.Toy_3.activeSelf || l.Star.activeSelf);
+            Assert.Equal(l.pos1.transform.position, l.Water.transform.position);
+        }
         Assert.Empty(Host.Errors);
     }
 }

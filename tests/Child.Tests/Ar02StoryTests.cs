@@ -124,6 +124,10 @@ public class Ar02StoryTests
         Assert.Equal(Vector3.zero, Rig);
         Assert.Equal(new[] { false, true, false, true, true, true, false, false },
             Enumerable.Range(0, 8).Select(i => C("fk01/o" + i).activeSelf));
+        Until(() => Last == "ProgressBar True", 16);
+        l.ResetAll();                         // replay while recording: the old timers do not fire
+        Host.Run(40);
+        Assert.Equal("ProgressBar True", Last);
         Assert.Empty(Host.Errors);
     }
 
@@ -197,9 +201,19 @@ public class Ar02StoryTests
         Assert.Same(l.mat[0], pic.material);
         Hears("c5", 9);
         Until(() => pic.material == l.mat[2], 3);
+        G.transform.parent.position = Vector3.one;
         EndsAndReplays(l, "c7", "c0", 6);
+        Assert.Equal(Vector3.zero, C("fk02_01").transform.localPosition);
         Assert.Equal(Vector3.zero, Rig);
         Assert.True(l.huatong.activeSelf && !l.huabi.activeSelf);
+        Answer(l, "c0", shapi, l.Ring, "c1");
+        Host.Tap(shapi);
+        Until(() => pic.gameObject.activeSelf, 8);
+        l.ResetAll();                         // replay mid-story: the pictures stop
+        Assert.False(pic.gameObject.activeSelf);
+        Assert.Equal(Vector3.zero, Rig);
+        Host.Run(2.5f);
+        Assert.Null(Host.Sound(0));
         Assert.Empty(Host.Errors);
     }
 
@@ -248,6 +262,10 @@ public class Ar02StoryTests
         Assert.Equal(Vector3.zero, crawl.localPosition);
         Assert.Equal(Color.black, tree.materials[1].color);
         Assert.True(C("fk12_01").activeSelf && !l.Ring.activeSelf);
+        Until(() => Last == "ProgressBar True", 19);
+        l.ResetAll();                         // replay while recording: the old timers do not fire
+        Host.Run(40);
+        Assert.Equal("ProgressBar True", Last);
         Assert.Empty(Host.Errors);
     }
 
@@ -283,6 +301,21 @@ public class Ar02StoryTests
         }
         EndsAndReplays(l, "c9", "c0", 3);
         Assert.True(scope.activeSelf && !pic.gameObject.activeSelf);
+        Assert.Equal(Vector3.zero, Rig);
+        Until(() => Last == "ProgressBar True", 16);
+        l.ResetAll();                         // replay while recording: the old timers do not fire
+        Host.Run(40);
+        Assert.Equal("ProgressBar True", Last);
+        Host.Tap(sheep);
+        l.Skill();
+        l.ResetAll();                         // replay while the reply plays: no ring
+        Host.Run(1.5f);
+        Assert.False(l.Rings[0].activeSelf);
+        Answer(l, "c0", sheep, l.Rings[0], "c1");
+        Host.Tap(sheep);
+        l.ResetAll();                         // replay before the telescope: the old story stops
+        Host.Run(5);
+        Assert.False(l.Rings[1].activeSelf);
         Assert.Equal(Vector3.zero, Rig);
         Assert.Empty(Host.Errors);
     }

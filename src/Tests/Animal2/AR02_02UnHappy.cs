@@ -223,11 +223,15 @@ public class AR02_02UnHappy : ARLogicBase {
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
         GameObject ui = GameObject.Find("UIScreen(Clone)");
         if (ui)
         {
             ui.SendMessage("ReGame", false);
         }
+        Cake.gameObject.SetActive(false);
         cake0.SetActive(false);
         caiHong.SetActive(false);
         moShuShi.gameObject.SetActive(false);

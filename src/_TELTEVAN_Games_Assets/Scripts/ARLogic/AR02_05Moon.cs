@@ -277,6 +277,7 @@ public class AR02_05Moon : ARLogicBase
     {
         isPlayingAnim = false;
         walk.StopPlayback();
+        walk.enabled = false;
 
         CancelInvoke();
         StopAllCoroutines();
@@ -295,6 +296,11 @@ public class AR02_05Moon : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
+        isPlayingAnim = false;
+        tree.GetComponent<Renderer>().materials[1].DOKill();
         DaWeiLang.gameObject.SetActive(true);
         GameObject UI = GameObject.Find("UIScreen(Clone)");
         if (UI)
@@ -316,6 +322,7 @@ public class AR02_05Moon : ARLogicBase
         paXing.gameObject.SetActive(false);
         studyWalk.gameObject.SetActive(false);
         walk.gameObject.SetActive(false);
+        walk.enabled = true;
         tree.SetActive(false);
         leaf.SetActive(false);
         index = 0;

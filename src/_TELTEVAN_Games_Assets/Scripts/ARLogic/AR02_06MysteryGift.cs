@@ -265,6 +265,9 @@ public class AR02_06MysteryGift : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
         GameObject UI = GameObject.Find("UIScreen(Clone)");
         if (UI)
         {

@@ -226,6 +226,10 @@ public class AR02_11Birthday : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
+        isRun = false;
         GameObject UI = GameObject.Find("UIScreen(Clone)");
         if (UI)
         {
@@ -234,6 +238,8 @@ public class AR02_11Birthday : ARLogicBase
 
         baYinHe.SetActive(false);
         clock.SetActive(false);
+        huaTong.SetActive(false);
+        fengChe.SetActive(false);
         MaiKeHou.transform.localPosition = maiKeHouPos;
         MaiKeHou.gameObject.SetActive(true);
         MaiKeHou.transform.localRotation = Quaternion.Euler(0f, -180f, 0f);

@@ -251,6 +251,11 @@ public class AR02_04WhatIsLove : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
+        Effect.transform.DOKill();
+        Anim.transform.DOKill();
         GameObject obj = GameObject.Find("UIScreen(Clone)");
         if (obj)
         {
@@ -262,7 +267,10 @@ public class AR02_04WhatIsLove : ARLogicBase
         canClick = false;
         huabi.SetActive(true);
         huaBan.SetActive(true);
-        Anim.transform.position = Vector3.zero;
+        pic.SetActive(false);
+        FixedPostion.localPosition = PreFixedPos;
+        Anim.transform.localPosition = Vector3.zero;
+        Anim.transform.localScale = Vector3.one;
         Anim.transform.eulerAngles = new Vector3(0, -60, 0);
         Effect.transform.localPosition = effectPrePos;
         TheGreatWall.SetActive(false);

@@ -277,6 +277,13 @@ public class LongAndLongAR : ARLogicBase
 		CancelInvoke();
 	}
 	public override void ResetAll(){//变回最初状态
+		StopAllCoroutines();
+		CancelInvoke();
+		Water.transform.DOKill();
+		Toy_3.transform.DOKill();
+		SpeakIsOver=false;
+		timer=0;
+		Click.SetActive(false);
 		GameObject UI=GameObject.Find("UIScreen(Clone)");
 		if(UI)
 		{

@@ -268,13 +268,22 @@ public class AR02_12GrandFatherCrutch : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        isSpeaking = false;
+        Effect.transform.DOKill();
+        ShaPi.transform.DOKill();
         GameObject obj = GameObject.Find("UIScreen(Clone)");
         if (obj)
         {
             obj.SendMessage("ReGame", false);
         }
         Ring.SetActive(false);
+        papers[0].SetActive(false);
+        papers[1].SetActive(false);
         papers[2].SetActive(false);
+        papers[3].SetActive(false);
+        pic.SetActive(false);
         shapiModel.gameObject.SetActive(false);
         ShaPi.gameObject.SetActive(true);
         canClick = false;
@@ -282,7 +291,7 @@ public class AR02_12GrandFatherCrutch : ARLogicBase
         Effect.SetActive(false);
         huabi.SetActive(true);
         huaBan.SetActive(true);
-        ShaPi.transform.position = Vector3.zero;
+        ShaPi.transform.localPosition = Vector3.zero;
         ShaPi.transform.eulerAngles = new Vector3(0, -60, 0);
         index = 0;
         Effect.transform.localPosition = effectPrePos;
