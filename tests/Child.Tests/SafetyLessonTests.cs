@@ -119,6 +119,13 @@ public class SafetyLessonTests
         Assert.DoesNotContain(e.lights, x => x.activeSelf);
         Host.Tap(door);
         Assert.False(e.rings.activeSelf);
+        // Replay in the wait after the first tap: no flashing, and the next tap is the first again.
+        Host.Run(1);
+        e.ResetAll();
+        Host.Run(1.6f);
+        Assert.DoesNotContain(e.lights, x => x.activeSelf);
+        Host.Tap(door);
+        Assert.Null(Host.Sound(0));
         Assert.Empty(Host.Errors);
     }
     [Fact]

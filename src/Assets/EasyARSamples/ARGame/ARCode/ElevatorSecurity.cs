@@ -263,12 +263,21 @@ public class ElevatorSecurity : ARLogicBase
 		}
 		
 		index = 1;
+		flicker = false;
+		canWait = false;
+		flickerTimer = 0f;
+		moveTimer = 0f;
 		
 		foreach(GameObject light in lights)
 		{
 			light.SetActive(false);
 		}
 		
+		foreach(Transform t in floors)
+		{
+			t.DOKill();
+		}
+		spring.transform.DOKill();
 		spring.transform.DOScaleZ(0.2f,0.5f);
 		spring.SetActive(false);
 		rings.SetActive(true);
