@@ -246,6 +246,24 @@ public class SafetyLessonTests
         Assert.True(poops.All(d => d.GetComponent<BoxCollider>().enabled));
         Assert.Equal(new Vector3(0, 3, 0), cup.transform.position);
         Assert.Equal(Vector3.zero, anim.transform.position);
+        // Replay once the boy walks: he stops, and the next round waits for his tap again.
+        Host.Tap(dog);
+        Assert.True(Host.RunUntil(() => anim.currentState == "fall down", 2));
+        Host.Tap(boy);
+        p.ResetAll();
+        Host.Run(1);
+        Assert.Equal(Vector3.zero, anim.transform.position);
+        Host.Tap(dog);
+        Host.Run(1);
+        Assert.False(p.rings[2].activeSelf);
+        // Replay after one poop is sprayed: the can is put away and the count starts again.
+        Assert.True(Host.RunUntil(() => p.rings[1].activeSelf, 4));
+        Host.Tap(boy);
+        Assert.True(Host.RunUntil(() => p.rings[2].activeSelf, 2));
+        Host.Tap(cup.gameObject);
+        Drag(cup.gameObject, poops[0]);
+        p.ResetAll();
+        Assert.True(!cup.canDrag && ControllerCup.dogShitIndex == 0);
         Assert.Empty(Host.Errors);
     }
     [Fact]

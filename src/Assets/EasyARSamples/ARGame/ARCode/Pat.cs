@@ -228,6 +228,8 @@ public class Pat : ARLogicBase
 	
 	public override void ResetAll()
 	{
+		CancelInvoke();
+		canWalk = false;
 		anim.transform.position = prePos;
 		
 		wind.windMain = 0.5f;
@@ -275,6 +277,9 @@ public class Pat : ARLogicBase
 			g.SetActive(false);
 		}
 
+		cup.canDrag = false;
+		cup.dragcup = false;
+		ControllerCup.dogShitIndex = 0;
 		if(cup)
 		cup.transform.localPosition = PreCupPos;
 	}
