@@ -508,6 +508,7 @@ public class SafetyLessonTests
             (l.zhuxiaopang, l.shaxiaopi, l.tumeimei, l.miaoxiaomei) = (animals[0], animals[1], animals[2], animals[3]);
             (l.zhishiZhu, l.zhishiShaPi, l.zhishiTu, l.zhishiMiao) = (hints[0], hints[1], hints[2], hints[3]);
             l.CommonPlane = Host.Add<EasyAR.VideoPlayerBaseBehaviour>(g, "CommonPlane").gameObject;
+            Host.Box(g, "CommonPlane/ZhuExit");
             l.clickClip = Host.Clip("click"); l.bgClip = Host.Clip("bg"); l.againplay = Host.Clip("again");
         });
         var video = c.CommonPlane.GetComponent<EasyAR.VideoPlayerBaseBehaviour>();
@@ -551,6 +552,22 @@ public class SafetyLessonTests
         Host.Run(0.5f);
         Host.Tap(animals[2]);   // each animal once
         Assert.False(video.playing);
+        // A video left by its exit button counts, even when the next animal is tapped before its time.
+        Host.Tap(animals[0]);
+        Host.Tap(c.CommonPlane.transform.Find("ZhuExit").gameObject);
+        Assert.False(video.playing || c.CommonPlane.activeSelf);
+        Host.Tap(animals[1]);
+        Host.Run(0.5f);
+        Host.Tap(animals[3]);
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ReGame True", 5));
+        // Replay during a video closes it.
+        c.ResetAll();
+        Host.Run(5);
+        Host.Tap(animals[0]);
+        c.ResetAll();
+        Host.Run(0.1f);
+        Assert.False(video.playing || c.CommonPlane.activeSelf);
+        Assert.Equal(0.5f, audio[1].volume);
         Assert.Empty(Host.Errors);
         GetMovieData.Jsoncontent = null;
     }

@@ -162,6 +162,12 @@ public class CampAR : ARLogicBase
         {
             screen.SendMessage("ReGame", false);
         }
+        StopAllCoroutines();
+        CommonVideo.Stop();
+        CommonVideo.Close();
+        CommonPlane.SetActive(false);
+        isPlayingAtPos = false;
+        audBg.volume = 0.5f;
         PlayAgain();
     }
 
@@ -274,6 +280,8 @@ public class CampAR : ARLogicBase
             isPlaying = true;
             CommonVideo.Stop();
             aniMiao.SetBool("Miao", true);
+            MiaoPlayEnd(null, null);
+            isPlayingAtPos = false;
             Debug.Log("MiaoExit猫");
         }
         else if (name == "TuExit")
@@ -283,6 +291,8 @@ public class CampAR : ARLogicBase
             CommonVideo.Stop();
             isPlaying = true;
             aniTu.SetBool("Tu", true);
+            TuPlayEnd(null, null);
+            isPlayingAtPos = false;
             Debug.Log("TuExit兔");
         }
         else if (name == "ShaPiExit")
@@ -293,6 +303,8 @@ public class CampAR : ARLogicBase
             aniShapi.SetBool("Shapi", true);
             CommonPlane.SetActive(false);
 
+            ShapiPlayEnd(null, null);
+            isPlayingAtPos = false;
             Debug.Log("ShaPiExit沙皮");
         }
         else if (name == "ZhuExit")
@@ -301,6 +313,8 @@ public class CampAR : ARLogicBase
             isPlaying = true;
             aniZhu.SetBool("Zhu", true);
             CommonPlane.SetActive(false);
+            ZhuPlayEnd(null, null);
+            isPlayingAtPos = false;
             Debug.Log("ZhuExit猪");
         }
     }
