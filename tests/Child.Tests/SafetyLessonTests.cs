@@ -373,6 +373,13 @@ public class SafetyLessonTests
         Assert.Equal(Vector3.zero, e.transform.localPosition);
         Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
         Assert.True(e.glasses.activeSelf && !e.lightMat[0].gameObject.activeSelf && !e.rings[1].activeSelf);
+        // Replay while the sheep walks through the machine: she stays where she starts.
+        Assert.True(Host.RunUntil(() => e.rings[0].activeSelf, 1));
+        Host.Tap(machine);
+        Host.Run(1);
+        e.ResetAll();
+        Host.Run(1);
+        Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
         Assert.Empty(Host.Errors);
     }
     [Fact]

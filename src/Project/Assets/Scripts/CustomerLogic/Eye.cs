@@ -202,6 +202,12 @@ public class Eye : ARLogicBase
     }
     public override void ResetAll()
     {
+        transform.DOKill();
+        turnRight = false;
+        canMoveIn = false;
+        canMoveOut = false;
+        MoveToCenter1 = false;
+        MoveToCenter2 = false;
         index = 1;
         if (screen)
         {
