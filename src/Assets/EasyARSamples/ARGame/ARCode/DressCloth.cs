@@ -57,6 +57,7 @@ public class DressCloth : ARLogicBase
 		Rain.SetActive(false);
 		fire.SetActive(false);
 		
+		planeMat[0].color = new Color(1f,1f,1f,1f);
 		Plane.material = planeMat[0];
 		
 		if(transform.parent.Find("Plane"))
@@ -294,12 +295,14 @@ public class DressCloth : ARLogicBase
 		}
 		
 		index = 1;
+		timer = 0f;
 		
 		for(int i = 0; i < 16; i ++)
 		{
 			Button[i].gameObject.SetActive(true);
 		}
 		
+		planeMat[0].color = new Color(1f,1f,1f,1f);
 		Plane.material = planeMat[0];
 		
 		foreach(GameObject g  in Players)
