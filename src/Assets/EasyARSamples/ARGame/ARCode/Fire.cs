@@ -208,6 +208,9 @@ public class Fire : ARLogicBase
 		}
 		
 		index = 1;
+		waitTimer = 0f;
+		carCanMove = false;
+		carAnim.SetBool("isPutOut",false);
 		
 		foreach(GameObject g in rings)
 		{
