@@ -221,7 +221,9 @@ public class NotPiddle : ARLogicBase {
         cake.SetActive(false);
         index = 1;
         canChange = false;
+        timer = 0;
 
+        dish.transform.DOKill();
         dish.transform.localPosition = new Vector3(preDishPos.x, 2.5f, preDishPos.z);
 
         anim.Play("idle");

@@ -318,6 +318,13 @@ public class SafetyLessonTests
         Assert.True(n.rings[0].activeSelf && !n.rings[2].activeSelf && !n.cake.activeSelf);
         Assert.Equal(2.5f, dish.transform.localPosition.y);
         Assert.Equal("idle", anim.currentState);
+        // Replay while the dish drops: it stays raised.
+        Host.Tap(fish);
+        Assert.True(Host.RunUntil(() => n.rings[1].activeSelf, 1));
+        Host.Tap(cat);
+        n.ResetAll();
+        Host.Run(1.1f);
+        Assert.Equal(2.5f, dish.transform.localPosition.y);
         Assert.Empty(Host.Errors);
     }
     [Fact]
