@@ -119,6 +119,13 @@ public class SafetyLessonTests
         Assert.DoesNotContain(e.lights, x => x.activeSelf);
         Host.Tap(door);
         Assert.False(e.rings.activeSelf);
+        // Replay in the wait after the first tap: no flashing, and the next tap is the first again.
+        Host.Run(1);
+        e.ResetAll();
+        Host.Run(1.6f);
+        Assert.DoesNotContain(e.lights, x => x.activeSelf);
+        Host.Tap(door);
+        Assert.Null(Host.Sound(0));
         Assert.Empty(Host.Errors);
     }
     [Fact]
@@ -239,6 +246,24 @@ public class SafetyLessonTests
         Assert.True(poops.All(d => d.GetComponent<BoxCollider>().enabled));
         Assert.Equal(new Vector3(0, 3, 0), cup.transform.position);
         Assert.Equal(Vector3.zero, anim.transform.position);
+        // Replay once the boy walks: he stops, and the next round waits for his tap again.
+        Host.Tap(dog);
+        Assert.True(Host.RunUntil(() => anim.currentState == "fall down", 2));
+        Host.Tap(boy);
+        p.ResetAll();
+        Host.Run(1);
+        Assert.Equal(Vector3.zero, anim.transform.position);
+        Host.Tap(dog);
+        Host.Run(1);
+        Assert.False(p.rings[2].activeSelf);
+        // Replay after one poop is sprayed: the can is put away and the count starts again.
+        Assert.True(Host.RunUntil(() => p.rings[1].activeSelf, 4));
+        Host.Tap(boy);
+        Assert.True(Host.RunUntil(() => p.rings[2].activeSelf, 2));
+        Host.Tap(cup.gameObject);
+        Drag(cup.gameObject, poops[0]);
+        p.ResetAll();
+        Assert.True(!cup.canDrag && ControllerCup.dogShitIndex == 0);
         Assert.Empty(Host.Errors);
     }
     [Fact]
@@ -293,6 +318,13 @@ public class SafetyLessonTests
         Assert.True(n.rings[0].activeSelf && !n.rings[2].activeSelf && !n.cake.activeSelf);
         Assert.Equal(2.5f, dish.transform.localPosition.y);
         Assert.Equal("idle", anim.currentState);
+        // Replay while the dish drops: it stays raised.
+        Host.Tap(fish);
+        Assert.True(Host.RunUntil(() => n.rings[1].activeSelf, 1));
+        Host.Tap(cat);
+        n.ResetAll();
+        Host.Run(1.1f);
+        Assert.Equal(2.5f, dish.transform.localPosition.y);
         Assert.Empty(Host.Errors);
     }
     [Fact]
@@ -348,6 +380,13 @@ public class SafetyLessonTests
         Assert.Equal(Vector3.zero, e.transform.localPosition);
         Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
         Assert.True(e.glasses.activeSelf && !e.lightMat[0].gameObject.activeSelf && !e.rings[1].activeSelf);
+        // Replay while the sheep walks through the machine: she stays where she starts.
+        Assert.True(Host.RunUntil(() => e.rings[0].activeSelf, 1));
+        Host.Tap(machine);
+        Host.Run(1);
+        e.ResetAll();
+        Host.Run(1);
+        Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
         Assert.Empty(Host.Errors);
     }
     [Fact]
@@ -483,6 +522,7 @@ public class SafetyLessonTests
             (l.zhuxiaopang, l.shaxiaopi, l.tumeimei, l.miaoxiaomei) = (animals[0], animals[1], animals[2], animals[3]);
             (l.zhishiZhu, l.zhishiShaPi, l.zhishiTu, l.zhishiMiao) = (hints[0], hints[1], hints[2], hints[3]);
             l.CommonPlane = Host.Add<EasyAR.VideoPlayerBaseBehaviour>(g, "CommonPlane").gameObject;
+            Host.Box(g, "CommonPlane/ZhuExit");
             l.clickClip = Host.Clip("click"); l.bgClip = Host.Clip("bg"); l.againplay = Host.Clip("again");
         });
         var video = c.CommonPlane.GetComponent<EasyAR.VideoPlayerBaseBehaviour>();
@@ -526,6 +566,22 @@ public class SafetyLessonTests
         Host.Run(0.5f);
         Host.Tap(animals[2]);   // each animal once
         Assert.False(video.playing);
+        // A video left by its exit button counts, even when the next animal is tapped before its time.
+        Host.Tap(animals[0]);
+        Host.Tap(c.CommonPlane.transform.Find("ZhuExit").gameObject);
+        Assert.False(video.playing || c.CommonPlane.activeSelf);
+        Host.Tap(animals[1]);
+        Host.Run(0.5f);
+        Host.Tap(animals[3]);
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ReGame True", 5));
+        // Replay during a video closes it.
+        c.ResetAll();
+        Host.Run(5);
+        Host.Tap(animals[0]);
+        c.ResetAll();
+        Host.Run(0.1f);
+        Assert.False(video.playing || c.CommonPlane.activeSelf);
+        Assert.Equal(0.5f, audio[1].volume);
         Assert.Empty(Host.Errors);
         GetMovieData.Jsoncontent = null;
     }
