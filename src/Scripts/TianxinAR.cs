@@ -348,6 +348,12 @@ public class TianxinAR : ARLogicBase
 
     public override void ResetAll()
     {
+        StopAllCoroutines();
+        CancelInvoke();
+        wugui.transform.DOKill();
+        SpeakIsOver = false;
+        timer = 0;
+        canClick = false;
         GameObject UIScreen = GameObject.Find("UIScreen(Clone)");
         if (UIScreen)
         {
