@@ -271,6 +271,10 @@ public class TriangleAR : ARLogicBase
 	}
 	public override void ResetAll ()
 	{
+		StopAllCoroutines();
+		CancelInvoke();
+		SpeakIsOver=false;
+		timer=0;
 		GameObject go = GameObject.Find("UIScreen(Clone)");
 		if (go!=null) {
 			go.SendMessage ("ReGame",false);
@@ -282,6 +286,7 @@ public class TriangleAR : ARLogicBase
 		Click.SetActive(false);
 		huatong.SetActive(false);
 		stareffect.SetActive(false);
+		FixdedPosition.transform.localPosition=CameraPos;
 		state=0;
 		canClick=false;
 		GetComponent<Animation>().Play("fk04_wudao01");
