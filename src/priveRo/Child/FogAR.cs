@@ -193,7 +193,7 @@ public class FogAR : ARLogicBase
     cloud_03_02.gameObject.GetComponent<Renderer>().material.DOColor(new Color(0.2f,0.2f,0),20);
     cloud_03_03.gameObject.GetComponent<Renderer>().material.DOColor(new Color(0.2f,0.1f,0),15);
     dirLight.DOColor(new Color(.8f,.39f,.59f),5);
-    for(int i = 0;i < trees.Length-1;i++)
+    for(int i = 0;i < trees.Length;i++)
     {
       if(i == 0){}
       else
@@ -255,14 +255,14 @@ public class FogAR : ARLogicBase
      {
        aniOldman1.CrossFade("idle");
      });
-     oldwoman.transform.LookAt(-secondposition1);
+     oldwoman.transform.LookAt(secondposition1);
      oldwoman.transform.DOMove(secondposition1,8,false).OnComplete(()=>
      {
        aniOldwoman.CrossFade("idle");
      });
 
      aniFemale1.CrossFade("run");
-     female1.transform.LookAt(-thirdposition);
+     female1.transform.LookAt(thirdposition);
      female1.transform.DOMove(thirdposition,5,false).OnComplete(()=>
      {
        aniFemale1.CrossFade("idle");
@@ -280,7 +280,7 @@ public class FogAR : ARLogicBase
        aniOldman.CrossFade("idle");
      });
      aniMale.CrossFade("run");
-     male.transform.LookAt(-fifthposition);
+     male.transform.LookAt(fifthposition);
      male.transform.DOMove(fifthposition,9,false).OnComplete(()=>
      {
        aniMale.CrossFade("idle");
@@ -290,6 +290,17 @@ public class FogAR : ARLogicBase
    }
    public override void ResetAll()
    {
+     StopAllCoroutines();
+     female.transform.DOKill();
+     male.transform.DOKill();
+     female1.transform.DOKill();
+     male1.transform.DOKill();
+     oldman.transform.DOKill();
+     oldman1.transform.DOKill();
+     oldwoman.transform.DOKill();
+     building_02.transform.DOKill();
+     firstXuanqu.SetActive(false);
+     secondXuanqu.SetActive(false);
      StartCoroutine("PlayClick");
      var screen = GameObject.Find("UIScreen(Clone)");
      if(screen)
@@ -309,14 +320,25 @@ public class FogAR : ARLogicBase
   }
   void ReState()
   {
-   for(int i=0;i<trees.Length-1;i++)
+   part2.Stop();
+   part3.Stop();
+   part4.Stop();
+   part5.Stop();
+   part6.Stop();
+   fogAudio2.Stop();
+   for(int i=0;i<trees.Length;i++)
    {
      if(i == 0){}
      else
      {
+       trees[i].gameObject.GetComponent<Renderer>().material.DOKill();
        trees[i].gameObject.GetComponent<Renderer>().material.DOColor(new Color(1,1,1),1f);
      }
    }
+   cloud_03_01.gameObject.GetComponent<Renderer>().material.DOKill();
+   cloud_03_02.gameObject.GetComponent<Renderer>().material.DOKill();
+   cloud_03_03.gameObject.GetComponent<Renderer>().material.DOKill();
+   dirLight.DOKill();
    cloud_03_01.gameObject.GetComponent<Renderer>().material.DOColor(new Color(1,1,1),1);
    cloud_03_02.gameObject.GetComponent<Renderer>().material.DOColor(new Color(1,1,1),1);
    cloud_03_03.gameObject.GetComponent<Renderer>().material.DOColor(new Color(1,1,1),1);
@@ -358,7 +380,7 @@ public class FogAR : ARLogicBase
   }
   private void Update()
   {
-    if (Input.GetMouseButtonDown(0)||(Input.touchCount>0)&&firstClick == true)
+    if ((Input.GetMouseButtonDown(0)||Input.touchCount>0)&&firstClick == true)
     {
       Ray ray =Camera.main.ScreenPointToRay (Input.mousePosition);
       RaycastHit hit;
