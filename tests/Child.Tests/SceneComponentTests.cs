@@ -95,6 +95,18 @@ public class SceneComponentTests
         Assert.True(Near(l.wugui.transform.localPosition, new Vector3(-0.035f, 0.003f, 0.222f)));
         Assert.True(l.shubao.activeSelf);
         Assert.False(l.wugui.activeSelf);
+        Record(l, l.HuaTong, l.Click, "juanjuanyang_01");   // again; play again as the turtle crawls, then just after Skill
+        Assert.True(Host.RunUntil(() => l.wugui.activeSelf, 22.6f));
+        Host.Run(4);
+        int n = Host.Said.Count;
+        l.ResetAll();
+        Assert.True(Host.RunUntil(() => l.HuaTong.activeSelf, 14.1f));
+        Host.Run(6);
+        Assert.True(!l.wugui.activeSelf && !Host.Said.Skip(n).Contains("ReGame True"));
+        l.Skill();
+        l.ResetAll();
+        Host.Run(5.1f);
+        Assert.False(l.Click.activeSelf);
     }
 
     [Fact]
@@ -140,6 +152,18 @@ public class SceneComponentTests
         Assert.Equal("v8", Host.Sound(0));
         EndAndReplay(l, l.Click, 9.1f, 8.1f);
         Assert.False(l.stareffect.activeSelf);
+        Record(l, l.huatong, l.Click, "miaoxiaomei_01");   // again; play again as the camera looks at the apple
+        Assert.True(Host.RunUntil(() => l.Toy_3.activeSelf, 10.1f));
+        int n = Host.Said.Count;
+        l.ResetAll();
+        Assert.Equal(Vector3.zero, l.FixdedPosition.transform.localPosition);
+        Assert.False(Host.RunUntil(() => l.Toy_4.activeSelf, 19.5f));
+        Assert.True(Host.RunUntil(() => l.huatong.activeSelf, 1.1f));
+        Assert.DoesNotContain("ReGame True", Host.Said.Skip(n));
+        l.Skill();   // and just after Skill
+        l.ResetAll();
+        Host.Run(5.1f);
+        Assert.False(l.Click.activeSelf);
     }
 
     [Fact]
@@ -205,6 +229,29 @@ public class SceneComponentTests
         Assert.True(l.female.GetComponent<FogCharMove>().enabled && l.bird_01.activeSelf && !l.building_02.activeSelf);
         Assert.True(Host.RunUntil(() => l.firstXuanqu.activeSelf, 5.1f));
         Assert.Equal(Color.white, l.dirLight.color);
+        Host.Tap(l.firstXuanqu);   // play again as the factory rises, as it smokes, and amid the line-up
+        Host.Run(1);
+        l.ResetAll();
+        Host.Run(3);
+        Assert.True(!l.partObj2.GetComponent<ParticleSystem>().playing && Host.Playing(src[2]) == null);
+        Assert.True(Host.RunUntil(() => l.firstXuanqu.activeSelf, 2.1f));
+        Host.Tap(l.firstXuanqu);
+        Assert.True(Host.RunUntil(() => Host.Playing(src[2]) == "fog", 3.1f));
+        Host.Run(2);
+        l.ResetAll();
+        Host.Run(3);
+        Assert.True(!l.partObj2.GetComponent<ParticleSystem>().playing && Host.Playing(src[2]) == null);
+        Assert.Equal(Color.white, l.cloud_03_01.GetComponent<Renderer>().material.color);
+        Assert.True(Host.RunUntil(() => l.firstXuanqu.activeSelf, 2.1f));
+        Host.Tap(l.firstXuanqu);
+        Assert.True(Host.RunUntil(() => l.secondXuanqu.activeSelf, 25.1f));
+        Host.Tap(l.secondXuanqu);
+        Host.Run(3);
+        int n = Host.Said.Count;
+        l.ResetAll();
+        Host.Run(10);
+        Assert.Equal(-2, l.female.transform.position.y, 2);
+        Assert.True(l.bird_01.activeSelf && !Host.Said.Skip(n).Contains("ReGame True"));
         Assert.Empty(Host.Errors);
     }
 
