@@ -12,6 +12,7 @@ public class ParkAR : ARLogicBase
 
 	private Vector3 CameraPos;//相机定位位置
 	private Quaternion CameraRot;//相机定位位置
+	private Vector3 tianxiaomiaoPos;
 
     public GameObject fangdajing;
     public GameObject Star;
@@ -44,6 +45,7 @@ public class ParkAR : ARLogicBase
         fangdajing.SetActive(true);
 
         tianxiaomiao.SetActive(false);
+        tianxiaomiaoPos = tianxiaomiao.transform.localPosition;
 
         CameraPos = FixdedPosition.transform.localPosition;
         CameraRot = FixdedPosition.transform.localRotation;
@@ -384,9 +386,15 @@ public class ParkAR : ARLogicBase
         {
             UIScreen.SendMessage("ReGame", false);
         }
+        CancelInvoke();
+        StopAllCoroutines();
+        SpeakIsOver = false;
+        timer = 0;
         fangdajing.SetActive(true);
 
         tianxiaomiao.SetActive(false);
+        tianxiaomiao.transform.DOKill();
+        tianxiaomiao.transform.localPosition = tianxiaomiaoPos;
 
 		FixdedPosition.transform.localPosition = CameraPos;
 		FixdedPosition.transform.localRotation = CameraRot;

@@ -44,6 +44,15 @@ public class FeelingsLessonTests
         Assert.False(click.activeSelf);
     }
 
+    /// <summary>A replay's Q&A up to the tap on the character: the recording starts, the skip button, the hint.</summary>
+    static void Again(ARLogicBase l, GameObject character, float recordBy)
+    {
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", recordBy));
+        l.Skill();
+        Assert.True(Host.RunUntil(() => Get(l, "Click").activeSelf, 5.1f));
+        Host.Tap(character);
+    }
+
     static void End(ARLogicBase l, float within, string firstPrompt = "v0", float promptBy = 15)
     {
         Assert.True(Host.RunUntil(() => Host.Said.Contains("ReGame True"), within));
@@ -62,7 +71,8 @@ public class FeelingsLessonTests
         var anim = l.GetComponent<Animation>();
         Host.Run(6.1f);
         Assert.True(l.Changcheng.activeSelf);
-        Ask(l, l.shaxiaopi.transform.GetChild(0).gameObject, 4, () =>
+        var shapi = l.shaxiaopi.transform.GetChild(0).gameObject;
+        Ask(l, shapi, 4, () =>
         {
             Host.Run(0.1f);
             Assert.True(anim.IsPlaying("fk15_dihuatong"));      // the child sees the microphone lifted first
@@ -76,6 +86,19 @@ public class FeelingsLessonTests
         Assert.True(l.feichuan.GetComponent<Animation>().IsPlaying("fk14_fly"));
         End(l, 6, "v0", 25);
         Assert.True(l.shaxiaopi.activeSelf && !l.huaban.activeSelf);   // back at the question, Shapi there again
+        Assert.True(l.tiaosepan.activeSelf);
+        Assert.True(Host.RunUntil(() => Host.Said.Last() == "ProgressBar True", 12.1f));
+        l.ResetAll();                                   // mid-recording: the rig turns back, its timers stop
+        Assert.Equal(Vector3.zero, l.FixedPostion.localEulerAngles);
+        Host.Run(30.1f);
+        Assert.DoesNotContain("Skill2 True", Host.Said);
+        Again(l, shapi, 0);
+        Assert.True(Host.RunUntil(() => l.XingXing.activeSelf, 1.1f));
+        l.ResetAll();                                   // mid-stars: the dream does not go on
+        Assert.False(Host.RunUntil(() => l.chuang.activeSelf, 7.5f));
+        l.ResetAll();                                   // mid-turn: the old turn does not ask the question
+        Assert.False(Host.RunUntil(() => Host.Sound(0) == "v0", 8.9f));
+        Assert.True(Host.RunUntil(() => Host.Sound(0) == "v0", 0.2f));
     }
 
     [Fact]
@@ -97,6 +120,12 @@ public class FeelingsLessonTests
         Assert.Equal(new Vector3(-1, 0.837f, -1.64f), rig.localPosition);
         End(l, 9, "v0", 2.2f);
         Assert.True(l.zuqiu.activeSelf && !l.baoxiang[0].activeSelf && rig.localPosition == Vector3.zero);
+        Host.Run(0.5f);
+        Assert.True(l.tumeimei.GetComponent<Animation>()["fk13_tumeimei_chuchang"].time > 0);   // played forwards again
+        Again(l, l.tumeimei.transform.GetChild(0).gameObject, 10.1f);
+        Assert.True(Host.RunUntil(() => l.baoxiang[0].activeSelf, 1.1f));
+        l.ResetAll();                                   // mid-chests: the old chain stops
+        Assert.False(Host.RunUntil(() => rig.localPosition != Vector3.zero, 12));
     }
 
     [Fact]
@@ -181,6 +210,16 @@ public class FeelingsLessonTests
         Assert.Equal("New State", l.house1.GetComponent<Animator>().currentState);
         Assert.True(travel.isPlaying && travel.clip.name == "travel1Clip");
         Assert.True(Host.RunUntil(() => l.zhishiSea.activeSelf, 11.1f));
+        Host.Tap(sea);
+        Assert.True(Host.RunUntil(() => l.zhishiHouse.activeSelf, 11.1f));
+        Host.Tap(house);
+        Host.Run(2);
+        l.ResetAll();                                   // mid-sunset: the old tweens and waits stop
+        Host.Run(26);
+        Assert.True(l.sun.activeSelf && light.color.Equals(Color.white) && mask.GetFloat("_AlphaScale") == 0);
+        Assert.Equal(Vector3.zero, l.peopleSea[0].transform.localPosition);
+        Assert.Equal("New State", l.house1.GetComponent<Animator>().currentState);
+        Assert.Equal(1, Host.Said.Count(s => s == "ReGame True"));
         Assert.Empty(Host.Errors);
     }
 
@@ -244,6 +283,11 @@ public class FeelingsLessonTests
         Assert.Equal(Vector3.zero, rig.localPosition);
         End(l, 7.1f, "v0", 2.2f);
         Assert.True(!l.Rain.activeSelf && !l.Click.activeSelf && !l.StarEffect.activeSelf);
+        Again(l, target, 12.1f);
+        Assert.True(Host.RunUntil(() => l.gunG.activeSelf, 14.1f));
+        l.ResetAll();                                   // mid-show: the water gun and the rain do not come
+        Assert.False(l.zhuxiaopang.activeSelf || l.gunG.activeSelf);
+        Assert.False(Host.RunUntil(() => l.water.activeSelf || l.Rain.activeSelf, 12));
     }
 
     [Fact]
@@ -294,5 +338,6 @@ public class FeelingsLessonTests
         Assert.Equal(0, l.tianxiaomiao.transform.localPosition.z);
         End(l, 7.1f, "v0", 2.1f);
         Assert.True(l.fangdajing.activeSelf && l.zhuozi.activeSelf && !l.tianxiaomiao.activeSelf && rig.localPosition == Vector3.zero);
+        Assert.Equal(2, l.tianxiaomiao.transform.localPosition.z);   // back where it walks in from
     }
 }

@@ -354,6 +354,12 @@ public class YuanyuanAR : ARLogicBase
             screen.SendMessage("ReGame", false);
         }
 
+        CancelInvoke();
+        StopAllCoroutines();
+        transform.DOKill();
+        Effect.transform.DOKill();
+        SpeakIsOver = false;
+        timer = 0;
         Click.SetActive(false);
         state = 0;
         canClick = false;
@@ -361,6 +367,7 @@ public class YuanyuanAR : ARLogicBase
         XingXing.SetActive(false);
         chuang.SetActive(false);
         shaxiaopi.SetActive(true);
+        tiaosepan.SetActive(true);
         huabi.SetActive(true);
         huaban.SetActive(true);
         star.SetActive(false);
@@ -370,6 +377,7 @@ public class YuanyuanAR : ARLogicBase
         Effect.transform.position = Click.transform.position;
         Changcheng.SetActive(false);
         FixedPostion.localPosition = FixedPos;
+        FixedPostion.localEulerAngles = CameraRot;
         GetComponent<Animation>().Play("fk15_huahua");
         Invoke("Drawing", 3f);
         IsRecive = false;

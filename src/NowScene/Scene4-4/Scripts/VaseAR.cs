@@ -390,6 +390,11 @@ public class VaseAR : ARLogicBase
         {
             g.SendMessage("ReGame", false);
         }
+        CancelInvoke();
+        StopAllCoroutines();
+        zhuxiaopang.transform.DOKill();
+        SpeakIsOver = false;
+        timer = 0;
         Click.SetActive(false);
 
         StarEffect.SetActive(false);
@@ -398,6 +403,8 @@ public class VaseAR : ARLogicBase
         canClick = false;
         Rain.SetActive(false);
         water.SetActive(false);
+        gunG.SetActive(false);
+        zhuxiaopang.SetActive(false);
         HuaTong.SetActive(false);
         StarEffectBall.SetActive(false);
         GetComponent<Animation>().Play("fk11_talk01");

@@ -180,6 +180,7 @@ public class CupAR : ARLogicBase
     {
         CancelInvoke();
         state = 1;
+        tumeimei.GetComponent<Animation>()["fk13_tumeimei_chuchang"].speed = 1;
         script.PlayAudioClip(playVoice[0], 0, false);
         Invoke("StartRecord", 10f);
     }
@@ -289,6 +290,10 @@ public class CupAR : ARLogicBase
         {
             go.SendMessage("ReGame", false);
         }
+        CancelInvoke();
+        StopAllCoroutines();
+        SpeakIsOver = false;
+        timer = 0;
         Star.SetActive(false);
         huatong.SetActive(false);
         zuqiu.SetActive(true);

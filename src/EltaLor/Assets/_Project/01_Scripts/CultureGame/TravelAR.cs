@@ -215,32 +215,43 @@ public class TravelAR : ARLogicBase
         {
             screen.SendMessage("ReGame", false);
         }
+        StopAllCoroutines();
         PlayAgain();
     }
     private void PlayAgain()
     {
+        sun.transform.DOKill();
         sun.transform.localPosition = sunPosition;
         sun.SetActive(true);
         for (int i = 0; i < peopleHouse.Length; i++)
         {
+            peopleHouse[i].transform.DOKill();
             peopleHouse[i].transform.localEulerAngles = peopleHouseRoate[i];
             peopleHouse[i].transform.localPosition = peopleHouseposition[i];
         }
         for (int i = 0; i < peopleSea.Length; i++)
         {
+            peopleSea[i].transform.DOKill();
             peopleSea[i].transform.localPosition = peopleSeaposition[i];
             peopleSea[i].transform.localEulerAngles = peopleSeaRoate[i];
         }
 
+        yun.GetComponent<Renderer>().material.DOKill();
+        yun1.GetComponent<Renderer>().material.DOKill();
         yun.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(128f / 255f, 128f / 255f, 128f / 255f));
         yun1.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(128f / 255f, 128f / 255f, 128f / 255f));
         SeaPeoPleIdle();
+        HousePeopleDisappear();
+        zhishiSea.SetActive(false);
+        zhishiHouse.SetActive(false);
         starts.SetActive(false);
         audTravel.clip = travel1Clip;
         audTravel.Play();
         StartCoroutine(WaitOverSound(11));
         Light li = GameObject.Find("Directional light").GetComponent<Light>();
+        li.DOKill();
         li.color = lightColor;
+        m.DOKill();
         m.SetFloat("_AlphaScale", 0);
         house1.GetComponent<Animator>().Play("New State");
         house2.GetComponent<Animator>().Play("New State");
