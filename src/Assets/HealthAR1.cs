@@ -92,6 +92,13 @@ public class HealthAR1 : ARLogicBase {
 		car_05_01.transform.localEulerAngles = carRoation;
 	}
 	public override void ResetAll () {
+		StopAllCoroutines ();
+		oldman_05_01.transform.DOKill ();
+		oldman_05_02.transform.DOKill ();
+		oldwoman_05_01.transform.DOKill ();
+		car_05_01.transform.DOKill ();
+		rings.SetActive (false);
+		audHealth2.Stop ();
 		GameObject screen = GameObject.Find ("UIScreen(Clone)");
 		if(screen) {
 			screen.SendMessage("ReGame",false);

@@ -53,6 +53,14 @@ public class VoiceAnswerLessonTests
         Assert.Equal("el0", Host.Own(l));
         Assert.False(l.zhishi.activeSelf);
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 7.1f));
+        Host.Tap(lamp);                                  // play again 1 s after the tap: the car's old loop and the timers stop
+        Host.Run(1);
+        l.ResetAll();
+        Host.Run(2.9f);
+        Assert.Equal(Vector3.zero, car.transform.localEulerAngles);
+        Host.Run(13);
+        Assert.True(car.activeSelf && !l.tear.activeSelf && !l.star.activeSelf);
+        Assert.NotEqual("el2", Host.Own(l));
         Assert.Empty(Host.Errors);
     }
 
@@ -105,6 +113,16 @@ public class VoiceAnswerLessonTests
         Assert.Equal("d6", Host.Own(l));
         Host.Run(6.1f);
         Assert.Equal("click", Host.Own(l));
+        l.ResetAll();                                    // with the rings up: they wait for the intro again
+        Assert.False(l.rings.activeSelf);
+        Assert.True(Host.RunUntil(() => l.rings.activeSelf, 6.1f));
+        Host.Tap(spot);
+        Assert.False(l.rings.activeSelf);                // one tap on the spot only
+        Host.Run(3);
+        l.ResetAll();                                    // mid-walk: the walk and its flour stop
+        Host.Run(5.9f);
+        Assert.Equal(Vector3.zero, l.tumeimei.transform.localPosition);
+        Assert.True(l.flour.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -151,6 +169,15 @@ public class VoiceAnswerLessonTests
         Assert.Equal("walk_01", camel.currentState);
         Assert.Equal("thirsty", Host.Own(l));
         Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 6.1f));
+        Host.Tap(machine);
+        Host.Run(1);
+        l.ResetAll();                                    // mid-step: the old water step and hint timer stop
+        Host.Run(4.5f);
+        Assert.False(l.zhishi.activeSelf);
+        Assert.Equal(y, l.water1.transform.position.y, 3);
+        Assert.True(Host.RunUntil(() => l.zhishi.activeSelf, 1));
+        l.ResetAll();
+        Assert.False(l.zhishi.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -212,6 +239,19 @@ public class VoiceAnswerLessonTests
         Assert.True(Host.RunUntil(() => l.xiguapi.activeSelf, 5.1f));
         Host.Run(1.1f);
         Assert.Equal("v0", Host.Sound(0));
+        Assert.True(Host.RunUntil(() => l.HuaTong.activeSelf, 12.1f));
+        l.ResetAll();                                    // while recording: the mic goes
+        Assert.False(l.HuaTong.activeSelf);
+        Assert.True(Host.RunUntil(() => l.HuaTong.activeSelf, 18.1f));
+        l.Skill();
+        Assert.True(Host.RunUntil(() => l.Click.activeSelf, 5.1f));
+        Host.Tap(pig);
+        Host.Run(2);
+        int n = Host.Said.Count;
+        l.ResetAll();                                    // in the grapes scene: the old scenes do not end the new round
+        Assert.False(l.putao.activeSelf);
+        Host.Run(25);
+        Assert.DoesNotContain("ReGame True", Host.Said.Skip(n));
         Assert.Empty(Host.Errors);
     }
 
@@ -261,6 +301,22 @@ public class VoiceAnswerLessonTests
         Assert.False(l.xiguapi.activeSelf || l.Click.activeSelf);
         Assert.Equal("v12", Host.Sound(0));
         Assert.True(Host.RunUntil(() => l.xiguapi.activeSelf, 5.1f));
+        Assert.True(Host.RunUntil(() => l.huatong.activeSelf, 13.2f));
+        Host.Run(56);
+        int n = Host.Said.Count;
+        l.ResetAll();                                    // 4 s before the recording's end: it does not end the new round
+        Assert.Equal(Vector3.zero, l.FixdedPosition.transform.localPosition);
+        Host.Run(5.5f);
+        Assert.Equal(new[] { "ReGame False" }, Host.Said.Skip(n));
+        Assert.True(Host.RunUntil(() => l.huatong.activeSelf, 13.2f));
+        l.Skill();
+        Assert.True(Host.RunUntil(() => l.Click.activeSelf, 5.1f));
+        Host.Tap(pig);
+        Host.Run(2);
+        n = Host.Said.Count;
+        l.ResetAll();                                    // in the first scene: the old scenes do not end the new round
+        Host.Run(38);
+        Assert.DoesNotContain("ReGame True", Host.Said.Skip(n));
         Assert.Empty(Host.Errors);
     }
 
@@ -304,6 +360,15 @@ public class VoiceAnswerLessonTests
         Assert.Equal(new Vector3(2, 0, 0), woman.transform.localPosition);
         Assert.Equal("a1", Host.Own(l));
         Assert.False(l.oldman_05_01.GetComponent<Animator>().bools["oldman1"]);
+        Host.Run(11);
+        l.ResetAll();                                    // in the walk home: the old walks and timers stop
+        Host.Run(9.4f);
+        Assert.Equal(Vector3.zero, l.oldman_05_01.transform.localPosition);
+        Assert.Equal(new Vector3(2, 0, 0), woman.transform.localPosition);
+        Assert.True(Host.RunUntil(() => l.rings.activeSelf, 16.1f));
+        l.ResetAll();                                    // the ring and the cry for help go
+        Assert.False(l.rings.activeSelf);
+        Assert.Null(Host.Own(l, 2));
         Assert.Empty(Host.Errors);
     }
 

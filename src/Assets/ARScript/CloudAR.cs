@@ -233,6 +233,9 @@ public class CloudAR : ARLogicBase {
         CancelInvoke();
     }
     public override void ResetAll() {
+        StopAllCoroutines();
+        CancelInvoke();
+        xiguapi.transform.DOKill();
         GameObject objscreen = GameObject.Find("UIScreen(Clone)");
         if (objscreen) {
             objscreen.SendMessage("ReGame", false);
@@ -241,11 +244,15 @@ public class CloudAR : ARLogicBase {
         Star.SetActive(false);
         Toy_3.SetActive(false);
         Toy_4.SetActive(false);
+        putao.SetActive(false);
+        HuaTong.SetActive(false);
         Click.SetActive(false);
         FixdedPosition.transform.localPosition = CameraPos;
         state = 0;
         xiguapi.SetActive(false);
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         script.PlayAudioClip(playVoice[13], 0);
         GetComponent<Animation>().Play("eat_02");
         Invoke("Question", 5);

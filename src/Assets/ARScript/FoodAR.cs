@@ -247,6 +247,10 @@ public class FoodAR : ARLogicBase {
 
     public
      override void ResetAll() {
+        StopAllCoroutines();
+        CancelInvoke();
+        transform.DOKill();
+        xiguapi.transform.DOKill();
         GameObject objscreen = GameObject.Find("UIScreen(Clone)");
         if (objscreen) {
             objscreen.SendMessage("ReGame", false);
@@ -259,7 +263,10 @@ public class FoodAR : ARLogicBase {
         xiguapi.SetActive(false);
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         huatong.SetActive(false);
+        FixdedPosition.transform.localPosition = CameraPos;
         GetComponent<Animation>().Play("fk01_eat01");
         script.PlayAudioClip(playVoice[12], 0);
         Invoke("Question", 5);

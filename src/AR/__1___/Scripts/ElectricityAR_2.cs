@@ -57,6 +57,8 @@ public class ElectricityAR : ARLogicBase
 
     private void PlayAgin()
     {
+        StopAllCoroutines();
+        car.transform.DOKill();
         car.transform.localEulerAngles = carRoation;
         car.transform.localPosition = carPosition;
 
@@ -64,7 +66,9 @@ public class ElectricityAR : ARLogicBase
         followSpot.SetActive(false);
         frame.SetActive(false);
         star.SetActive(false);
+        zhishi.SetActive(false);
         car.SetActive(true);
+        aniCar.enabled = true;
 
         aniYang.SetBool("weep", false);
         aniYang.Play("play_01");
@@ -75,6 +79,7 @@ public class ElectricityAR : ARLogicBase
         light.GetComponent<Collider>().enabled = true;
 
         audElrct.clip = audClip[0];
+        audElrct.loop = false;
         audElrct.Play();
 
         StartCoroutine("WaitTimes", 7f);
@@ -287,7 +292,7 @@ public class ElectricityAR : ARLogicBase
                         aniYang.SetBool("weep", true);
 
                         car1Move = false;
-                        aniCar.StopPlayback();
+                        aniCar.enabled = false;
 
                         hit.collider.gameObject.GetComponent<Collider>().enabled = false;
                         StartCoroutine("WaitTime");

@@ -107,6 +107,10 @@ public class DangerAR : ARLogicBase
     private void PlayAgain()
     {
         StopAllCoroutines();
+        tumeimei.transform.DOKill();
+        plank.transform.DOKill();
+        flour.transform.DOKill();
+        Init();
         tumeimei.transform.localEulerAngles = tuRoate;
         tumeimei.transform.localPosition = tuPosition;
 
@@ -256,6 +260,7 @@ public class DangerAR : ARLogicBase
             {
                 if (hitInfo.collider.name == "ClickPosition" && rings.activeSelf)
                 {
+                    rings.SetActive(false);
                     AppearWolf();
                     //Playdanger3  appear
                     audDanger.clip = danger03;

@@ -123,6 +123,9 @@ public class DryAR : ARLogicBase {
     }
     private void PlayAgain()
     {
+        StopAllCoroutines();
+        shapi.transform.DOKill();
+        zhishi.SetActive(false);
         click = false;
         time = 0;
         water1.SetActive(true);
