@@ -57,6 +57,13 @@ public class SortingAndCareLessonTests
         Assert.True(j.All(b => b.activeSelf && !b.transform.Find("zhishi_01").gameObject.activeSelf));
         Assert.False(made.Any(m => m.activeSelf));
         Assert.True(Host.RunUntil(() => Host.Own(r) == "after", 3));
+
+        // A reset just after the seventh tap: no product appears and the round's end does not come after it.
+        foreach (var b in j) Host.Tap(b);
+        r.ResetAll();
+        Host.Run(5);
+        Assert.False(made.Any(m => m.activeSelf));
+        Assert.Equal("ReGame False", Host.Said.Last());
         Assert.Empty(Host.Errors);
     }
 
