@@ -117,7 +117,7 @@ public class FogAR : ARLogicBase
   {
 
     RecordPosition();
-    fogAudio.clip = bgClip as AudioClip;
+    fogAudio.clip = bgClip;
     fogAudio.Play();
     StartCoroutine("PlayClick");
     aniBird1 = bird_01.GetComponent<Animation>();
@@ -285,7 +285,7 @@ public class FogAR : ARLogicBase
      {
        aniMale.CrossFade("idle");
      });
-     fogAudio.clip = fogClip2 as AudioClip;
+     fogAudio.clip = fogClip2;
      fogAudio.Play();
    }
    public override void ResetAll()
@@ -423,7 +423,7 @@ public class FogAR : ARLogicBase
         {
           firstXuanqu.SetActive(false);
           StartCoroutine("SecXuanquSetactive");
-          fogAudio.clip = fogClip1 as AudioClip;
+          fogAudio.clip = fogClip1;
           fogAudio.Play();
           GameObject.Find("building_03_01").GetComponent<BoxCollider>().enabled = true;
           firstClick = true;
@@ -431,7 +431,7 @@ public class FogAR : ARLogicBase
           building_02.transform.DOLocalMove(new Vector3(0,0,0),3,false).OnComplete(()=>{
             HaveFactory();
             budling03_01.GetComponent<Renderer>().material.mainTexture = tex;
-            fogAudio2.clip = fogClip as AudioClip;
+            fogAudio2.clip = fogClip;
             fogAudio2.loop = true;
             fogAudio2.Play();
           });

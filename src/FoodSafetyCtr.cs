@@ -45,7 +45,7 @@ public class FoodSafetyCtr : ARLogicBase
     {
       item.GetComponent<Collider>().enabled = false;
     }
-    adu.clip = watchfoodClip as AudioClip;
+    adu.clip = watchfoodClip;
     adu.Play();
     yield return new WaitForSeconds(time);
     adu.clip = SoundPreloadMgr.GetInstance().GetSoundPrefabs(SoundPreloadMgr.SoundType.common,SoundPreloadMgr.SoundName.dianyixia) as AudioClip;

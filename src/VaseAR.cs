@@ -329,7 +329,7 @@ public class VaseAR : ARLogicBase
         gunG.SetActive(false);
 
         PlayParticle(StarEffectBall);
-        StartCoroutine(("ShowAnimation3"));
+        StartCoroutine("ShowAnimation3");
     }
     IEnumerator ShowAnimation3()
     {

@@ -335,7 +335,7 @@ public class WatermeionPeelAR : ARLogicBase
         });
 
         yield return new WaitForSeconds(2f);
-        StartCoroutine(("ShowAnimation2"));
+        StartCoroutine("ShowAnimation2");
     }
     IEnumerator ShowAnimation2()
     {
