@@ -96,8 +96,7 @@ public class AR_5 : ARLogicBase {
 		Cat_Obj2.SetActive (false);
 
 		Cat_Obj.GetComponent<Animation> ().Play ("talk_01");
-		AudioClip audioClip = clips [0];
-		Invoke ("StoryPlay", audioClip.length);
+		Invoke ("StoryPlay", clips [0].length);
 		script.PlayAudioClip (clips[10], 1,true);		
 	}
 
@@ -277,8 +276,7 @@ public class AR_5 : ARLogicBase {
 		Story1.SetActive (true);
 		Story2.SetActive (true);
 		Cat_Obj.GetComponent<Animation> ().Play ("talk_01");
-		AudioClip audioClip = clips [0];
-		Invoke ("StoryPlay", audioClip.length);
+		Invoke ("StoryPlay", clips [0].length);
     }
 	//播放视频
 	void PlayVideo(int kind){
