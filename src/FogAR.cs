@@ -312,10 +312,10 @@ public class FogAR : ARLogicBase
   public override void SetObjFix(bool fix)
   {
     base.SetObjFix(fix);
-    MoveModelToCamera outsize = transform.parent.GetComponent<MoveModelToCamera>();
-    if (outsize)
+    MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
+    if (move)
     {
-      outsize.SetFix(fix);
+      move.SetFix(fix);
     }
   }
   void ReState()

@@ -110,10 +110,10 @@ public class FoodSafetyCtr : ARLogicBase
     public override void SetObjFix(bool fix)
     {
       base.SetObjFix(fix);
-      MoveModelToCamera outsize = transform.parent.GetComponent<MoveModelToCamera>();
-      if (outsize)
+      MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
+      if (move)
       {
-        outsize.SetFix(fix);
+        move.SetFix(fix);
       }
     }
     void PlayAgain()

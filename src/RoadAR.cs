@@ -143,13 +143,13 @@ public class RoadAR : ARLogicBase {
 	// Update is called once per frame
 	void Update ()
 	{
-	    if (xn)
+	    if (isTalking)
 	    {
 	        if (script != null)
 	        {
 	            if (!script.IsPlaying())
 	            {
-	                xn = false;
+	                isTalking = false;
 	            }
 	        }
 	    }

@@ -16,7 +16,7 @@ public class ARLogicBase : MonoBehaviour {
     protected bool isLose = false;
 
     protected string playStr = "";
-    protected bool xn = false;//对话交互
+    protected bool isTalking = false;//对话交互
 
     public virtual void SetLockCamera(bool lockCamera)
     {
@@ -151,7 +151,7 @@ public class ARLogicBase : MonoBehaviour {
         {
             script.PlayAudioClip(clip, 0);
             playStr = clip.name;
-            xn = true;
+            isTalking = true;
         }
     }
 }

@@ -33,9 +33,9 @@ public class DryAR : ARLogicBase {
         RecordTransform();
         gameObject.AddComponent<AudioSource>();
         gameObject.AddComponent<AudioSource>();
-        AudioSource[] achor = gameObject.GetComponents<AudioSource>();
-        auiDry = achor[0];
-        auiTalk = achor[1];
+        AudioSource[] sources = gameObject.GetComponents<AudioSource>();
+        auiDry = sources[0];
+        auiTalk = sources[1];
         aniShapi = shapi.GetComponent<Animator>();
         aniShapi.Play("walk_01");
         auiDry.clip = thurtyclip;

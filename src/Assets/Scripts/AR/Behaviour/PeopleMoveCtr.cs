@@ -47,9 +47,9 @@ public class PeopleMoveCtr : ARLogicBase
 
         if(Input.GetMouseButton(0))
         {
-            Ray CL = Camera.main.ScreenPointToRay(Input.mousePosition);
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hitInfo;
-            if(Physics.Raycast(CL,out hitInfo))
+            if(Physics.Raycast(ray,out hitInfo))
             {
                 if ( hitInfo.transform.name.Equals("Sea"))
                 {
